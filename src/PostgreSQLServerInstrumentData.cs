@@ -1,0 +1,114 @@
+using CnasSynchronousCommon;
+using CnasSynchrousModel;
+using CnasSynchronusDAL;
+using CnasSynchronusIDAL;
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace ZenveRex
+{
+    public class PostgreSQLServerInstrumentData : InstrumentData
+    {
+        public string StrHost { get; set; }
+        public string StrServerName { get; set; }
+        public string StrUser { get; set; }
+        public string StrPwd { get; set; }
+        public string strTableName { get; set; }
+        public string strDateColumn { get; set; }
+        public string strDate { get; set; }
+        public string StrPort { get; set; }
+        /// <summary>
+        /// Every read of this property creates a new PostgreSQL service instance.
+        /// </summary>
+        public IPostgreSqlDBService mysqlDataBaseService { get { return new PostgreSqlDBService(); } }
+
+        public PostgreSqlFormatConfig PostgreSqlFormat { get; set; }
+        /// <summary>
+        /// vs is read by position: table name, date column, date value. Exceptions are only logged,
+        /// which can leave the object partly initialised.
+        /// </summary>
+        public PostgreSQLServerInstrumentData(InstrumentDataSourceInfo dataSourceInfo, object[] vs)
+        {
+            try
+            {
+                this.PostgreSqlFormat = FileOperation.GetFormatConfigData<PostgreSqlFormatConfig>("PostgreSqlFormatConfig.xml");
+                this.StrHost = dataSourceInfo.Host;
+                this.StrServerName = dataSourceInfo.ServerName;
+                this.StrUser = dataSourceInfo.UserId;
+                this.StrPwd = dataSourceInfo.UserPwd;
+                this.StrPort = dataSourceInfo.Port;
+                this.strTableName = vs[0].ToString();
+                this.strDateColumn = vs[1].ToString();
+                this.strDate = vs[2].ToString();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(ex.Message);
+            }
+        }
+
+        public override Dictionary<string, DataTable> GetInstrumentData()
+        {
+            return mysqlDataBaseService.GetInstrumentData(new PostgreSQLOpenParams
+            {
+                StrHost = this.StrHost,
+                StrServer = this.StrServerName,
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                StrPort = this.StrPort
+            });
+        }
+
+        /// <summary>
+        /// PostgreSqlFormat is not null-checked here, so a failed config load surfaces as an
+        /// exception on this call.
+        /// </summary>
+        public override DataTable GetInstrumentDataByDate()
+        {
+            return mysqlDataBaseService.GetInstrumentDataByDate(new PostgreSQLOpenParams
+            {
+                StrHost = this.StrHost,
+                StrServer = this.StrServerName,
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                StrPort = this.StrPort,
+                autoSql = PostgreSqlFormat.AutoSql
+            }, new ConditionParams
+            {
+                TableName = this.strTableName,
+                DateColumn = this.strDateColumn,
+                DateValue = this.strDate
+            });
+        }
+
+        public override DataTable GetInstrumentDataStruct()
+        {
+            return mysqlDataBaseService.GetInstrumentDataStruct(new PostgreSQLOpenParams
+            {
+                StrHost = this.StrHost,
+                StrServer = this.StrServerName,
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                StrPort = this.StrPort,
+                autoSql = PostgreSqlFormat.AutoSql
+            }, new ConditionParams
+            {
+                TableName = this.strTableName
+            });
+        }
+
+        public bool TestSQLServerLink()
+        {
+            return mysqlDataBaseService.TestConnect(StrHost, StrServerName, StrUser, StrPwd, StrPort);
+        }
+
+        /// <summary>
+        /// The table-name overload is not supported for this source.
+        /// </summary>
+        public override DataTable GetInstrumentDataStruct(string Tablename)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
