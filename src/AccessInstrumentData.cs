@@ -213,7 +213,17 @@ namespace ZenveRex
 
         public override DataTable GetInstrumentDataStruct(string Tablename)
         {
-            throw new NotImplementedException();
+            return accessDatabaseService.GetInstrumentDataStruct(new AccessOpenParams
+            {
+                StrPath = LstFileFullName[0],
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                AccessVersionInfo = this.AccessFormat.AccessFileVersion,
+                autoSql = this.AccessFormat.AutoSql
+            }, new ConditionParams
+            {
+                TableName = Tablename
+            });
         }
     }
 }

@@ -105,12 +105,12 @@ namespace ZenveRex
                     return false;
                 else
                 {
-                    // The integer part must fit in precision minus scale digits. For example,
-                    // decimal(5,2) allows up to 3 integer digits. A minus sign counts toward the
-                    // digit length.
+                    // The integer part must fit in precision minus scale digits and the fraction in
+                    // scale digits. For example, decimal(5,2) allows up to 3 integer digits and 2
+                    // decimals. A minus sign counts toward the digit length.
                     long llZheng = (long)dbValue;
-                    int inZheng = (int)(dbValue % 1);
-                    if (llZheng.ToString().Length > (NumericPrecision - NumericScale) || inZheng.ToString().Length > NumericScale)
+                    int inFraction = strValue.Contains(".") ? strValue.Trim().Split('.')[1].TrimEnd('0').Length : 0;
+                    if (llZheng.ToString().Length > (NumericPrecision - NumericScale) || inFraction > NumericScale)
                         return false;
                     else return true;
                 }

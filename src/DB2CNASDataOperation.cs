@@ -8,8 +8,7 @@ using System.Data;
 namespace ZenveRex
 {
     /// <summary>
-    /// Maps the target-database operations onto the DB2 service. Login checks and raw SQL read and
-    /// write are not supported and throw.
+    /// Maps the target-database operations onto the DB2 service.
     /// </summary>
     public class DB2CNASDataOperation : ICnasDataOperation
     {
@@ -18,11 +17,11 @@ namespace ZenveRex
         /// </summary>
         public IDB2DBService db2DataBaseService { get { return new Db2DBService(); } }
         /// <summary>
-        /// Not supported for DB2. Credential lookup goes through GetLoginNameByPwd instead.
+        /// True when GetLoginNameByPwd finds a matching login.
         /// </summary>
         public bool CheckLoginNameAndPwd(DataBaseInfo dataBase, string strUserName, string strPwd)
         {
-            throw new NotImplementedException();
+            return GetLoginNameByPwd(dataBase, strUserName, strPwd).Rows.Count > 0;
         }
 
         public bool CheckMacMessage(DataBaseInfo dataBase, string strMac)
@@ -59,7 +58,16 @@ namespace ZenveRex
 
         public DataTable GetTableData(DataBaseInfo dataBase, string strSql)
         {
-            throw new NotImplementedException();
+            DataTable dt = new DataTable();
+            try
+            {
+                dt = db2DataBaseService.GetTableData(dataBase, strSql);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(ex.Message);
+            }
+            return dt;
         }
 
         /// <summary>
@@ -75,7 +83,15 @@ namespace ZenveRex
 
         public bool InsertTableData(DataBaseInfo dataBase, string strSql)
         {
-            throw new NotImplementedException();
+            try
+            {
+                return db2DataBaseService.InsertTableData(dataBase, strSql);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(ex.Message);
+            }
+            return false;
         }
 
         /// <summary>

@@ -105,12 +105,22 @@ namespace ZenveRex
         }
 
         /// <summary>
-        /// The table-name overload is not supported for this source; callers must use the
-        /// parameterless form.
+        /// The structure of the named table.
         /// </summary>
         public override DataTable GetInstrumentDataStruct(string Tablename)
         {
-            throw new NotImplementedException();
+            return dmDataBaseService.GetInstrumentDataStruct(new DmOpenParams
+            {
+                StrHost = this.StrHost,
+                StrServer = this.StrServerName,
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                StrPort = this.StrPort,
+                autoSql = DmFormat.AutoSql
+            }, new ConditionParams
+            {
+                TableName = Tablename
+            });
         }
     }
 }

@@ -1,6 +1,6 @@
-using DrasalixLocalIDAL;
-using DrasalixSynchronousCommon;
-using DrasalixSynchrousModel;
+using CnasLocalIDAL;
+using CnasSynchronousCommon;
+using CnasSynchrousModel;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -181,7 +181,7 @@ namespace ZenveRex
                 // Rules run in list order on the same target row, so each rule sees the results of
                 // the rules before it. Putting a split before a rounding rule differs from the
                 // reverse order. Rules whose column is not in dtTarget are skipped.
-                foreach (DrasalixConditionMapValue item in syncInstrumentItem.lstFixedValue)
+                foreach (CnasConditionMapValue item in syncInstrumentItem.lstFixedValue)
                 {
                     if (!dtTarget.Columns.Contains(item.ColumnName)) continue;
 
@@ -264,7 +264,7 @@ namespace ZenveRex
         }
 
         //去掉头尾字符，格式如：{X|XX,S}
-        private void ChangeStartEndSubStringConditonValue(DrasalixConditionMapValue item, DataRow drNewTarget)
+        private void ChangeStartEndSubStringConditonValue(CnasConditionMapValue item, DataRow drNewTarget)
         {
             try
             {
@@ -325,7 +325,7 @@ namespace ZenveRex
         /// <param name="dtReadySource"></param>
         /// <param name="drSource"></param>
         /// <param name="drNewTarget"></param>
-        private void ChangeSubConditionValue(DrasalixConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
+        private void ChangeSubConditionValue(CnasConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
         {
             try
             {
@@ -523,7 +523,7 @@ namespace ZenveRex
 
 
         //条件取不同值
-        private void ChangeIFThenConditionValue(DrasalixConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
+        private void ChangeIFThenConditionValue(CnasConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
         {
             try
             {
@@ -554,7 +554,7 @@ namespace ZenveRex
         }
 
         //截取字符串  格式如：{12,2}
-        private void ChangeSubStringConditonValue(DrasalixConditionMapValue item, DataRow drNewTarget)
+        private void ChangeSubStringConditonValue(CnasConditionMapValue item, DataRow drNewTarget)
         {
             try
             {
@@ -589,7 +589,7 @@ namespace ZenveRex
         }
 
         //分割字符串，格式如：{-,L}
-        private void ChangeSplitnValue(DrasalixConditionMapValue item, DataRow drNewTarget)
+        private void ChangeSplitnValue(CnasConditionMapValue item, DataRow drNewTarget)
         {
             try
             {
@@ -623,7 +623,7 @@ namespace ZenveRex
         }
 
         //[列1#除*数值]{Subtract}[列2#乘以数值]
-        private void ChangeAddSubtractConditonValue(List<DrasalixConditionMapValue> lstConditionMaps,DrasalixConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
+        private void ChangeAddSubtractConditonValue(List<CnasConditionMapValue> lstConditionMaps,CnasConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
         {
             try
             {
@@ -696,7 +696,7 @@ namespace ZenveRex
         {
             // The table name comes from the first mapping, so LstSyncPramas must not be empty
             // here.
-            DrasalixDataCheck check = new DrasalixDataCheck()
+            CnasDataCheck check = new CnasDataCheck()
             {
                 DtReadyInsert = dtTarget,
                 TargetDataBase = syncInstrumentItem.SyncTargetDBInfo,

@@ -24,7 +24,7 @@ namespace ZenveRex
                 string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncCnasDataBase.mes");
                 if (ss != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, "");
+                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
                     dataBase = FileHelper.DeserializeToObject<DataBaseInfo>(strConect);
                 }
             }
@@ -59,7 +59,7 @@ namespace ZenveRex
                 string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncPlatDataBase.mes");
                 if (ss != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, "");
+                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
                     dataBase = FileHelper.DeserializeToObject<DataBaseInfo>(strConect);
                 }
             }
@@ -94,7 +94,7 @@ namespace ZenveRex
                 string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncOperationPwd.mes");
                 if (ss != "")
                 {
-                    strConect = EncryptionOperation.Decrypt(ss, "");
+                    strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
                     if (strConect == "")
                         strConect = strInitalPwd;
                 }
@@ -135,7 +135,7 @@ namespace ZenveRex
                 string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncInStrumentData.mes");
                 if (ss != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, "");
+                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
                     syncInstrumentItemInfos = FileHelper.DeserializeToObject<List<SyncInstrumentItemInfo>>(strConect);
                 }
             }
@@ -188,7 +188,7 @@ namespace ZenveRex
                 string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncBalanceData.mes");
                 if (ss != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, "");
+                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
                     syncBalanceItems = FileHelper.DeserializeToObject<List<SyncBalanceItem>>(strConect);
                 }
             }

@@ -68,7 +68,7 @@ namespace ZenveRex
         }
 
         /// <summary>
-        /// ElementAnal has no case and returns an empty title, like AllType.
+        /// AllType and unknown types give an empty title.
         /// </summary>
         public static string GetTitleByInstruType(InstrumentType type)
         {
@@ -92,6 +92,9 @@ namespace ZenveRex
                     break;
                 case InstrumentType.Calorimeter:
                     strTile = "量热仪";
+                    break;
+                case InstrumentType.ElementAnal:
+                    strTile = "元素分析仪";
                     break;
                 case InstrumentType.AllType:
                 default:
@@ -134,10 +137,8 @@ namespace ZenveRex
                             strMsg = "仪器" + itemInfo.Code + "映射列必须包含唯一标识列" + ListRowToColumn(dictPrimaryKey["红外测硫仪"]) + "，无法保存！";
                         break;
                     case InstrumentType.Calorimeter:
-                        // The calorimeter title has no entry in dictPrimaryKey, so this lookup
-                        // throws KeyNotFoundException.
-                        if (!CheckContainPrimaryKey(itemInfo.LstSyncPramas, dictPrimaryKey["量热仪"]))
-                            strMsg = "仪器" + itemInfo.Code + "映射列必须包含唯一标识列" + ListRowToColumn(dictPrimaryKey["红外测硫仪"]) + "，无法保存！";
+                    case InstrumentType.ElementAnal:
+                        // These types have no key columns in dictPrimaryKey, so they pass.
                         break;
                     case InstrumentType.AllType:
                     default:

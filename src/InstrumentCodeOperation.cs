@@ -44,7 +44,7 @@ namespace ZenveRex
         public bool isSpecialChar(string strCheckString)
         {
             // Tabs, newlines and carriage returns also count as special characters.
-            Regex r1 = new Regex("[_.`~!@#$%^&*()+=|{}':;',\\\\[\\\\]<>/?~！@#￥%……&*（）——+|{}【】‘；：”“’。，、？]|\\n|\\r|\\t");
+            Regex r1 = new Regex("[_.`~!@#$%^&*()+=|{}':;',\\[\\]<>/?~！@#￥%……&*（）——+|{}【】‘；：”“’。，、？]|\\n|\\r|\\t");
             if (r1.IsMatch(strCheckString))
             {
                 return true;

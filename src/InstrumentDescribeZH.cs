@@ -43,32 +43,32 @@ namespace ZenveRex
                         break;
                     }
 
-                case InstrumentType.ElementalAnalyzer:
+                case InstrumentType.ElementAnal:
                     {
                         fileName = "ElementalAnalyzer.xls";
                         break;
                     }
-                case InstrumentType.IndustrialAnalyzer:
+                case InstrumentType.ProximateAnalysis:
                     {
                         fileName = "IndustrialAnalyzer.xls";
                         break;
                     }
-                case InstrumentType.InfraredSulfurMeter:
+                case InstrumentType.DirectSulfur:
                     {
                         fileName = "InfraredSulfurMeter.xls";
                         break;
                     }
-                case InstrumentType.MoistureMeter:
+                case InstrumentType.Moisture:
                     {
                         fileName = "MoistureMeter.xls";
                         break;
                     }
-                case InstrumentType.SulphurMeter:
+                case InstrumentType.Sulfur:
                     {
                         fileName = "SulphurMeter.xls";
                         break;
                     }
-                case InstrumentType.CalorimetricApparatus:
+                case InstrumentType.Calorimeter:
                     {
                         fileName = "CalorimetricApparatus.xls";
                         break;

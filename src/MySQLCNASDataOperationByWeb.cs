@@ -339,5 +339,60 @@ namespace ZenveRex
 
             return dt;
         }
+
+        public DataTable GetTableData(DataBaseInfo dataBase, string strSql)
+        {
+            DataTable dt = new DataTable();
+
+            SendDataToWeb = new SendDataOperation()
+            {
+                Url = URL,
+                Route = "/CnasSync/GetTableData",
+                SendMethod = "post",
+                SendContent = new SqlMessageParam()
+                {
+                    DbType = dataBase.DataBaseCode,
+                    StrSql = strSql
+                }
+            };
+            SendDataToWeb.SendData();
+            if (SendDataToWeb.IfSuccess)
+            {
+                JsonResult<string> jsResult = new JavaScriptSerializer().Deserialize<JsonResult<string>>(SendDataToWeb.RequestData);
+                if (jsResult.code > 0)
+                {
+                    dt = TransConvert.XMLToDataTable(jsResult.data);
+                }
+            }
+
+            return dt;
+        }
+
+        public bool InsertTableData(DataBaseInfo dataBase, string strSql)
+        {
+            bool result = false;
+
+            SendDataToWeb = new SendDataOperation()
+            {
+                Url = URL,
+                Route = "/CnasSync/InsertTableData",
+                SendMethod = "post",
+                SendContent = new SqlMessageParam()
+                {
+                    DbType = dataBase.DataBaseCode,
+                    StrSql = strSql
+                }
+            };
+            SendDataToWeb.SendData();
+            if (SendDataToWeb.IfSuccess)
+            {
+                JsonResult<bool> jsResult = new JavaScriptSerializer().Deserialize<JsonResult<bool>>(SendDataToWeb.RequestData);
+                if (jsResult.code > 0)
+                {
+                    result = jsResult.data;
+                }
+            }
+            return result;
+        }
     }
 }

@@ -68,7 +68,7 @@ namespace ZenveRex
 
         public override DataTable GetInstrumentDataStruct(string Tablename)
         {
-            return mysqlDataBaseService.GetInstrumentDataStruct(new MySQLOpenParams { StrHost = StrHost, StrServer = StrServerName, StrUser = StrUser, StrPwd = StrPwd, StrPort = StrPort, autoSql = MySqlFormat.AutoSql }, new ConditionParams { TableName = strTableName });
+            return mysqlDataBaseService.GetInstrumentDataStruct(new MySQLOpenParams { StrHost = StrHost, StrServer = StrServerName, StrUser = StrUser, StrPwd = StrPwd, StrPort = StrPort, autoSql = MySqlFormat.AutoSql }, new ConditionParams { TableName = Tablename });
         }
     }
 }

@@ -2,6 +2,7 @@ using CnasSynchronousCommon;
 using CnasSynchronusDAL;
 using CnasSynchrousModel;
 using CnasSynchronusIDAL;
+using System;
 using System.Collections.Generic;
 using System.Data;
 
@@ -62,6 +63,33 @@ namespace ZenveRex
             // The DAL takes the connection fields separately here rather than the DataBaseInfo
             // object.
             return oracleDatabaseService.TestConnect(dataBase.DBHost, dataBase.DBName, dataBase.DBUser, dataBase.DBPwd, dataBase.DBPort);
+        }
+
+        public DataTable GetTableData(DataBaseInfo dataBase, string strSql)
+        {
+            DataTable dt = new DataTable();
+            try
+            {
+                dt = oracleDatabaseService.GetTableData(dataBase, strSql);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(ex.Message);
+            }
+            return dt;
+        }
+
+        public bool InsertTableData(DataBaseInfo dataBase, string strSql)
+        {
+            try
+            {
+                return oracleDatabaseService.InsertTableData(dataBase, strSql);
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error(ex.Message);
+            }
+            return false;
         }
     }
 }

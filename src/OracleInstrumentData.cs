@@ -67,5 +67,10 @@ namespace ZenveRex
             return oracleDataBaseService.GetInstrumentDataStruct(new OracleOpenParams { StrHost = StrHost, StrServer = StrServerName, StrUser = StrUser, StrPwd = StrPwd, StrPort = StrPort, autoSql = OracleFormat.AutoSql }, new ConditionParams { TableName = strTableName });
 
         }
+
+        public override DataTable GetInstrumentDataStruct(string Tablename)
+        {
+            return oracleDataBaseService.GetInstrumentDataStruct(new OracleOpenParams { StrHost = StrHost, StrServer = StrServerName, StrUser = StrUser, StrPwd = StrPwd, StrPort = StrPort, autoSql = OracleFormat.AutoSql }, new ConditionParams { TableName = Tablename });
+        }
     }
 }

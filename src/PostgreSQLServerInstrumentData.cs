@@ -104,11 +104,22 @@ namespace ZenveRex
         }
 
         /// <summary>
-        /// The table-name overload is not supported for this source.
+        /// The structure of the named table.
         /// </summary>
         public override DataTable GetInstrumentDataStruct(string Tablename)
         {
-            throw new NotImplementedException();
+            return mysqlDataBaseService.GetInstrumentDataStruct(new PostgreSQLOpenParams
+            {
+                StrHost = this.StrHost,
+                StrServer = this.StrServerName,
+                StrUser = this.StrUser,
+                StrPwd = this.StrPwd,
+                StrPort = this.StrPort,
+                autoSql = PostgreSqlFormat.AutoSql
+            }, new ConditionParams
+            {
+                TableName = Tablename
+            });
         }
     }
 }

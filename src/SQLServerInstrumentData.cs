@@ -137,5 +137,20 @@ namespace ZenveRex
                 autoSql = sqlServerFormat.AutoSql
                 }, new ConditionParams() { TableName=strTableName});
         }
+
+        public override DataTable GetInstrumentDataStruct(string Tablename)
+        {
+            return sqlserverDataBaseService.GetInstrumentDataStruct(
+                new SqlServerOpenParams()
+                {
+                StrHost = StrHost,
+                StrServer= StrServerName,
+                StrUser= StrUser,
+                StrPwd = StrPwd,
+                StrPort = "",
+                StrConnecttion = StrConnection,
+                autoSql = sqlServerFormat.AutoSql
+                }, new ConditionParams() { TableName=Tablename});
+        }
     }
 }

@@ -236,5 +236,11 @@ namespace ZenveRex
             return sqliteDataBaseService.GetInstrumentDataStruct(new SqliteOpenParams() { StrPath = LstFileFullName[0], StrPwd = StrPwd,autoSql = SqliteFormat.AutoSql },
                     new ConditionParams() { TableName = strTableName });
         }
+
+        public override DataTable GetInstrumentDataStruct(string Tablename)
+        {
+            return sqliteDataBaseService.GetInstrumentDataStruct(new SqliteOpenParams() { StrPath = LstFileFullName[0], StrPwd = StrPwd, autoSql = SqliteFormat.AutoSql },
+                    new ConditionParams() { TableName = Tablename });
+        }
     }
 }

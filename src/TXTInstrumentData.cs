@@ -122,10 +122,8 @@ namespace ZenveRex
                     FileNameFormat = normalFileFormat.NormalFileNameFormat,
                     IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0" ? true : false
                 });
-                // The service result is read under lowercase "txt" here but under "TXT" in
-                // GetInstrumentDataStruct; a key the service does not return throws
-                // KeyNotFoundException.
-                DataTable dt = objTable["txt"];
+                // The service gives its one table under the key "TXT".
+                DataTable dt = objTable["TXT"];
                 lstdt.Add(dt);
             }
             //防止程序把所有的数据当做新增数据下发
@@ -292,6 +290,14 @@ namespace ZenveRex
             int iValue = 0;
             int.TryParse(strValue, out iValue);
             return iValue;
+        }
+
+        /// <summary>
+        /// A text source has one table, so the name changes nothing.
+        /// </summary>
+        public override DataTable GetInstrumentDataStruct(string Tablename)
+        {
+            return GetInstrumentDataStruct();
         }
     }
 }
