@@ -9,29 +9,16 @@ using System.Linq;
 namespace CnasSynchronusDAL
 {
     /// <summary>
-    /// ADO.NET work shared by the database services: a connection per call, values as
-    /// parameters. Each service gives its connection, parameter marker and dictionary queries.
+    /// ADO.NET work shared by the data services: a connection per call, values as parameters.
     /// </summary>
-    public abstract class DBServiceBase<TParams> where TParams : ServerOpenParams
+    public abstract class DBHelperBase
     {
-        protected abstract DbConnection CreateConnection(string strHost, string strServer, string strUser, string strPwd, string strPort);
-
-        /// <summary>Lists the database's tables in one column TableName.</summary>
-        protected abstract string TablesSql { get; }
-
-        /// <summary>One row per column of the table bound to p0, with the names CnasDataCheck reads.</summary>
-        protected abstract string ColumnsSql { get; }
-
         protected virtual string ParamMarker { get { return "@"; } }
 
-        protected virtual DbConnection CreateConnection(TParams openParams)
+        /// <summary>How the SQL names a parameter.</summary>
+        protected virtual string Placeholder(string strName)
         {
-            return CreateConnection(openParams.StrHost, openParams.StrServer, openParams.StrUser, openParams.StrPwd, openParams.StrPort);
-        }
-
-        protected DbConnection CreateConnection(DataBaseInfo dataBase)
-        {
-            return CreateConnection(dataBase.DBHost, dataBase.DBName, dataBase.DBUser, dataBase.DBPwd, dataBase.DBPort);
+            return ParamMarker + strName;
         }
 
         /// <summary>A connection string from key/value pairs; empty values are left out.</summary>
@@ -110,9 +97,23 @@ namespace CnasSynchronusDAL
             using (DbCommand command = CreateCommand(connection, transaction, strSql, nameValues))
                 return command.ExecuteScalar();
         }
+    }
+
+    /// <summary>
+    /// A source read with ADO.NET: every table, the rows after a date, a table's structure.
+    /// </summary>
+    public abstract class SourceDBServiceBase<TParams> : DBHelperBase
+    {
+        protected abstract DbConnection CreateConnection(TParams openParams);
+
+        /// <summary>Lists the database's tables in one column TableName.</summary>
+        protected abstract string TablesSql { get; }
+
+        /// <summary>SQL that replaces the by-date query when set; its date is bound to DateValue.</summary>
+        protected abstract string AutoSql(TParams openParams);
 
         /// <summary>A date value is bound as a date when it parses as one.</summary>
-        private static object DateParameter(string strDate)
+        protected virtual object DateParameter(TParams openParams, string strDate)
         {
             DateTime dateTime;
             return DateTime.TryParse(strDate, out dateTime) ? (object)dateTime : strDate;
@@ -137,15 +138,41 @@ namespace CnasSynchronusDAL
         /// <summary>AutoSql, when set, runs as given with the date bound to its parameter DateValue.</summary>
         public DataTable GetInstrumentDataByDate(TParams openParams, ConditionParams condition)
         {
-            object date = DateParameter(condition.DateValue);
-            return Run(() => CreateConnection(openParams), connection => string.IsNullOrWhiteSpace(openParams.autoSql)
-                ? Query(connection, "SELECT * FROM " + condition.TableName + " WHERE " + condition.DateColumn + " > " + ParamMarker + "p0", "p0", date)
-                : Query(connection, openParams.autoSql, "DateValue", date), new DataTable());
+            object date = DateParameter(openParams, condition.DateValue);
+            return Run(() => CreateConnection(openParams), connection => string.IsNullOrWhiteSpace(AutoSql(openParams))
+                ? Query(connection, "SELECT * FROM " + condition.TableName + " WHERE " + condition.DateColumn + " > " + Placeholder("p0"), "p0", date)
+                : Query(connection, AutoSql(openParams), "DateValue", date), new DataTable());
         }
 
         public DataTable GetInstrumentDataStruct(TParams openParams, ConditionParams condition)
         {
             return Run(() => CreateConnection(openParams), connection => Query(connection, "SELECT * FROM " + condition.TableName + " WHERE 1=0"), new DataTable());
+        }
+    }
+
+    /// <summary>
+    /// The database services: each gives its connection, parameter marker and dictionary queries.
+    /// </summary>
+    public abstract class DBServiceBase<TParams> : SourceDBServiceBase<TParams> where TParams : ServerOpenParams
+    {
+        protected abstract DbConnection CreateConnection(string strHost, string strServer, string strUser, string strPwd, string strPort);
+
+        /// <summary>One row per column of the table bound to p0, with the names CnasDataCheck reads.</summary>
+        protected abstract string ColumnsSql { get; }
+
+        protected override string AutoSql(TParams openParams)
+        {
+            return openParams.autoSql;
+        }
+
+        protected override DbConnection CreateConnection(TParams openParams)
+        {
+            return CreateConnection(openParams.StrHost, openParams.StrServer, openParams.StrUser, openParams.StrPwd, openParams.StrPort);
+        }
+
+        protected DbConnection CreateConnection(DataBaseInfo dataBase)
+        {
+            return CreateConnection(dataBase.DBHost, dataBase.DBName, dataBase.DBUser, dataBase.DBPwd, dataBase.DBPort);
         }
 
         public bool TestConnect(string strHost, string strServer, string strUser, string strPwd, string strPort)

@@ -1,15 +1,33 @@
 using CnasSynchronusIDAL;
 using CnasSynchrousModel;
-using System;
-using System.Collections.Generic;
-using System.Data;
+using Mono.Data.Sqlite;
+using System.Data.Common;
 
 namespace CnasSynchronusDAL
 {
-    public class SqliteDBService : ISqliteService
+    /// <summary>An instrument's SQLite file.</summary>
+    public class SqliteDBService : SourceDBServiceBase<SqliteOpenParams>, ISqliteService
     {
-        public Dictionary<string, DataTable> GetInstrumentData(SqliteOpenParams openParams) { throw new NotImplementedException(); }
-        public DataTable GetInstrumentDataByDate(SqliteOpenParams openParams, ConditionParams condition) { throw new NotImplementedException(); }
-        public DataTable GetInstrumentDataStruct(SqliteOpenParams openParams, ConditionParams condition) { throw new NotImplementedException(); }
+        /// <summary>A password is given only when one is set.</summary>
+        protected override DbConnection CreateConnection(SqliteOpenParams openParams)
+        {
+            return new SqliteConnection(BuildConnectionString("Data Source", openParams.StrPath, "Password", openParams.StrPwd, "FailIfMissing", "True"));
+        }
+
+        protected override string TablesSql
+        {
+            get { return "SELECT name AS TableName FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%' ORDER BY name"; }
+        }
+
+        protected override string AutoSql(SqliteOpenParams openParams)
+        {
+            return openParams.autoSql;
+        }
+
+        /// <summary>SQLite keeps dates as text, so the date is compared as the text given.</summary>
+        protected override object DateParameter(SqliteOpenParams openParams, string strDate)
+        {
+            return strDate;
+        }
     }
 }
