@@ -109,5 +109,28 @@ namespace ZenveRex.Tests
             wrong.DBPwd = "wrong";
             CheckEveryCall(new PostgreSQLSQLCNASDataOperation(), TestDatabases.Target("pg"), wrong);
         }
+
+        [Fact]
+        public void OracleTargetThroughTheStandInClient()
+        {
+            CreateTargetTable("pg", "zr_standin");
+            DataBaseInfo wrong = TestDatabases.Target("pg", "zr_standin");
+            wrong.DBPwd = "wrong";
+            ICnasDataOperation operation = (ICnasDataOperation)System.Activator.CreateInstance(typeof(CnasDataOperationFact).Assembly.GetType("ZenveRex.OracleCnasDataOperation"), true);
+            CheckEveryCall(operation, TestDatabases.Target("pg", "zr_standin"), wrong);
+        }
+
+        [Fact]
+        public void Db2TargetThroughTheStandInClient()
+        {
+            CreateTargetTable("pg", "zr_standin");
+            DataBaseInfo dataBase = TestDatabases.Target("pg", "zr_standin");
+            DataBaseInfo wrong = TestDatabases.Target("pg", "zr_standin");
+            wrong.DBPwd = "wrong";
+            DB2CNASDataOperation operation = new DB2CNASDataOperation();
+            CheckEveryCall(operation, dataBase, wrong);
+            Assert.True(operation.CheckLoginNameAndPwd(dataBase, "admin", "pw1"));
+            Assert.False(operation.CheckLoginNameAndPwd(dataBase, "admin", "wrong"));
+        }
     }
 }

@@ -13,9 +13,16 @@ namespace ZenveRex.Tests
             return type == DataSourceType.MySQLServer ? "mysql" : "pg";
         }
 
-        private static void CreateSourceTables(string strKind)
+        /// <summary>The Oracle and DM client stand-ins reach the PostgreSQL database zr_standin.</summary>
+        private static string Database(DataSourceType type)
         {
-            TestDatabases.Execute(strKind, "zr_source",
+            return type == DataSourceType.Oracle || type == DataSourceType.Dm ? "zr_standin" : "zr_source";
+        }
+
+        private static void CreateSourceTables(DataSourceType type)
+        {
+            string strKind = Kind(type);
+            TestDatabases.Execute(strKind, Database(type),
                 "DROP TABLE IF EXISTS lab_result", "DROP TABLE IF EXISTS lab_other",
                 "CREATE TABLE lab_result (SampleNo VARCHAR(20), Mad DECIMAL(5,2), TestTime " + TestDatabases.DateTimeType(strKind) + ")",
                 "INSERT INTO lab_result VALUES ('S1', 1.10, '2024-01-01 08:00:00'), ('S2', 2.20, '2024-01-05 08:00:00'), ('S3', 3.30, '2024-01-10 08:00:00')",
@@ -32,10 +39,12 @@ namespace ZenveRex.Tests
         [InlineData(DataSourceType.MySQLServer)]
         [InlineData(DataSourceType.PostgreSQL)]
         [InlineData(DataSourceType.Kingbase)]
+        [InlineData(DataSourceType.Oracle)]
+        [InlineData(DataSourceType.Dm)]
         public void SourceReadsTablesRowsByDateAndStructure(DataSourceType type)
         {
-            CreateSourceTables(Kind(type));
-            InstrumentData source = InstrumentDataFact.CreateInstrumentDataSource(TestDatabases.Source(type), "lab_result", "TestTime", "2024-01-03");
+            CreateSourceTables(type);
+            InstrumentData source = InstrumentDataFact.CreateInstrumentDataSource(TestDatabases.Source(type, Database(type)), "lab_result", "TestTime", "2024-01-03");
 
             Dictionary<string, DataTable> all = source.GetInstrumentData();
             Assert.Equal(3, all["lab_result"].Rows.Count);
@@ -58,7 +67,7 @@ namespace ZenveRex.Tests
         [InlineData(DataSourceType.Kingbase)]
         public void ByDateRunsAutoSqlWithTheDateBound(DataSourceType type)
         {
-            CreateSourceTables(Kind(type));
+            CreateSourceTables(type);
             string strFile = FormatFile(type);
             string strShipped = System.IO.File.ReadAllText(System.IO.Path.Combine(CnasSynchronousCommon.FileHelper.getBasePath(), "DataConfig", strFile));
             try
@@ -88,6 +97,13 @@ namespace ZenveRex.Tests
             Assert.False(((PostgreSQLServerInstrumentData)InstrumentDataFact.CreateInstrumentDataSource(info, "t", "d", "")).TestSQLServerLink());
             info.InstrumentDataSourceType = DataSourceType.Kingbase;
             Assert.False(((KingbaseServerInstrumentData)InstrumentDataFact.CreateInstrumentDataSource(info, "t", "d", "")).TestSQLServerLink());
+            info.ServerName = "zr_standin";
+            info.InstrumentDataSourceType = DataSourceType.Oracle;
+            Assert.False(((OracleInstrumentData)InstrumentDataFact.CreateInstrumentDataSource(info, "t", "d", "")).TestSQLServerLink());
+            info.InstrumentDataSourceType = DataSourceType.Dm;
+            Assert.False(((DmServerInstrumentData)InstrumentDataFact.CreateInstrumentDataSource(info, "t", "d", "")).TestSQLServerLink());
+            info.UserPwd = TestDatabases.Password;
+            Assert.True(((DmServerInstrumentData)InstrumentDataFact.CreateInstrumentDataSource(info, "t", "d", "")).TestSQLServerLink());
             DataBaseInfo mysql = TestDatabases.Target("mysql", "zr_source");
             Assert.True(new MySQLCNASDataOperation().TestConnect(mysql.DBHost, mysql.DBName, mysql.DBUser, mysql.DBPwd, mysql.DBPort));
             Assert.False(new MySQLCNASDataOperation().TestConnect(mysql.DBHost, mysql.DBName, mysql.DBUser, "wrong", mysql.DBPort));
