@@ -63,6 +63,8 @@ namespace ZenveRex
                 IfSuccess = false;
                 ErrorMessage = "未能成功发送请求";
             }
+            // Closing the response releases the connection for the next request.
+            webResponse.Close();
             }
             catch (Exception ex)
             {

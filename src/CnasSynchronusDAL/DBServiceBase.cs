@@ -231,14 +231,19 @@ namespace CnasSynchronusDAL
                 .Concat(string.IsNullOrWhiteSpace(strInstrumentColumn) ? new string[0] : new[] { strInstrumentColumn })
                 .Select(s => s.ToLower()).Distinct().ToList();
             List<string> lstKeys = syncParamasInfos.Where(s => s.IfPrimaryKey).Select(s => s.TargetField).Distinct().ToList();
-            return Run(() => CreateConnection(dataBase), connection => WriteRows(connection, strTable, lstColumns, lstKeys, dt), 0);
+            return WriteRows(dataBase, strTable, lstColumns, lstKeys, dt);
         }
 
         /// <summary>
         /// In one transaction, updates the rows whose key columns match a row of dt and inserts the
-        /// others; gives the count of rows written.
+        /// others; gives the count of rows written, 0 on any error.
         /// </summary>
-        public int WriteRows(DbConnection connection, string strTable, List<string> lstColumns, List<string> lstKeys, DataTable dt)
+        public int WriteRows(DataBaseInfo dataBase, string strTable, List<string> lstColumns, List<string> lstKeys, DataTable dt)
+        {
+            return Run(() => CreateConnection(dataBase), connection => WriteRows(connection, strTable, lstColumns, lstKeys, dt), 0);
+        }
+
+        private int WriteRows(DbConnection connection, string strTable, List<string> lstColumns, List<string> lstKeys, DataTable dt)
         {
             int iCount = 0;
             using (DbTransaction transaction = connection.BeginTransaction())

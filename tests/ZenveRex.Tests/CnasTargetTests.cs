@@ -43,7 +43,8 @@ namespace ZenveRex.Tests
         public static void CheckEveryCall(ICnasDataOperation operation, DataBaseInfo dataBase, DataBaseInfo wrongPassword)
         {
             Assert.True(operation.TestConnect(dataBase));
-            Assert.False(operation.TestConnect(wrongPassword));
+            if (wrongPassword != null)
+                Assert.False(operation.TestConnect(wrongPassword));
 
             List<string> tables = operation.GetAllCNASTablesName(dataBase).Rows.Cast<DataRow>().Select(r => r["TableName"].ToString().ToLower()).ToList();
             Assert.Contains("cnas_result", tables);
@@ -131,6 +132,48 @@ namespace ZenveRex.Tests
             CheckEveryCall(operation, dataBase, wrong);
             Assert.True(operation.CheckLoginNameAndPwd(dataBase, "admin", "pw1"));
             Assert.False(operation.CheckLoginNameAndPwd(dataBase, "admin", "wrong"));
+        }
+
+        private static MySQLCNASDataOperationByWeb WebOperation(string strUrl)
+        {
+            string strSaved = GlobalCommonOperation.strWebApiUrl;
+            GlobalCommonOperation.strWebApiUrl = strUrl;
+            try
+            {
+                return new MySQLCNASDataOperationByWeb();
+            }
+            finally
+            {
+                GlobalCommonOperation.strWebApiUrl = strSaved;
+            }
+        }
+
+        [Fact]
+        public void MySqlTargetThroughTheWebApiStandIn()
+        {
+            CreateTargetTable("mysql");
+            DataBaseInfo dataBase = TestDatabases.Target("mysql");
+            using (new CnasSyncWebApi.CnasSyncServer("http://127.0.0.1:18765/", dataBase))
+                CheckEveryCall(WebOperation("http://127.0.0.1:18765"), dataBase, null);
+        }
+
+        [Fact]
+        public void WebApiUnreachableGivesDefaults()
+        {
+            MySQLCNASDataOperationByWeb operation = WebOperation("http://127.0.0.1:1");
+            DataBaseInfo dataBase = TestDatabases.Target("mysql");
+            Assert.False(operation.TestConnect(dataBase));
+            Assert.False(operation.SendDataToWeb.IfSuccess);
+            Assert.False(string.IsNullOrEmpty(operation.SendDataToWeb.ErrorMessage));
+            Assert.False(operation.CheckMacMessage(dataBase, "00-11-22-33-44-55"));
+            Assert.Empty(operation.GetAllCNASTablesName(dataBase).Columns);
+            Assert.Empty(operation.GetCNASTablesStruct("cnas_result", dataBase).Columns);
+            Assert.Empty(operation.GetCNASTableTypeLenth("cnas_result", dataBase).Columns);
+            Assert.Equal("", operation.GetMaxTimeByTableName(dataBase, "cnas_result", "TestTime", "Instrument", "G1"));
+            Assert.Equal(0, operation.InsertDataToCNASTable(Rows(new object[] { "S1", 1m, null, "G1@A", "r" }), dataBase, Mappings(), "Instrument"));
+            Assert.Empty(operation.GetLoginNameByPwd(dataBase, "admin", "pw1").Columns);
+            Assert.Empty(operation.GetTableData(dataBase, "SELECT 1").Columns);
+            Assert.False(operation.InsertTableData(dataBase, "DELETE FROM SyncMac"));
         }
     }
 }
