@@ -200,7 +200,7 @@ namespace CnasSynchronusDAL
         {
             return Run(() => CreateConnection(dataBase), connection =>
             {
-                object value = Scalar(connection, null, "SELECT MAX(" + strDateColumn + ") FROM " + strTableName + " WHERE " + strInstrumentColumn + " LIKE " + ParamMarker + "p0", "p0", strInstrumentValue + "%");
+                object value = Scalar(connection, null, "SELECT MAX(" + strDateColumn + ") FROM " + strTableName + " WHERE " + strInstrumentColumn + " LIKE " + Placeholder("p0"), "p0", strInstrumentValue + "%");
                 if (value == null || value is DBNull) return "";
                 return value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss") : value.ToString();
             }, "");
@@ -209,13 +209,13 @@ namespace CnasSynchronusDAL
         public DataTable GetLoginNameByPwd(DataBaseInfo dataBase, string strUserName, string strPwd)
         {
             return Run(() => CreateConnection(dataBase), connection => Query(connection,
-                "SELECT * FROM SyncUser WHERE LoginName = " + ParamMarker + "p0 AND LoginPwd = " + ParamMarker + "p1", "p0", strUserName, "p1", strPwd), new DataTable());
+                "SELECT * FROM SyncUser WHERE LoginName = " + Placeholder("p0") + " AND LoginPwd = " + Placeholder("p1"), "p0", strUserName, "p1", strPwd), new DataTable());
         }
 
         public bool CheckMacMessage(DataBaseInfo dataBase, string strMac)
         {
             return Run(() => CreateConnection(dataBase), connection =>
-                Convert.ToInt64(Scalar(connection, null, "SELECT COUNT(*) FROM SyncMac WHERE MacMessage = " + ParamMarker + "p0", "p0", strMac)) > 0, false);
+                Convert.ToInt64(Scalar(connection, null, "SELECT COUNT(*) FROM SyncMac WHERE MacMessage = " + Placeholder("p0"), "p0", strMac)) > 0, false);
         }
 
         /// <summary>
@@ -254,15 +254,15 @@ namespace CnasSynchronusDAL
                     List<object> keyValues = new List<object>();
                     for (int i = 0; i < lstKeys.Count; i++)
                         keyValues.AddRange(new[] { "k" + i, value(lstKeys[i]) });
-                    string strWhere = string.Join(" AND ", lstKeys.Select((k, i) => k + " = " + ParamMarker + "k" + i));
+                    string strWhere = string.Join(" AND ", lstKeys.Select((k, i) => k + " = " + Placeholder("k" + i)));
                     bool ifExists = lstKeys.Count > 0 && Convert.ToInt64(Scalar(connection, transaction,
                         "SELECT COUNT(*) FROM " + strTable + " WHERE " + strWhere, keyValues.ToArray())) > 0;
                     List<object> nameValues = new List<object>(keyValues);
                     for (int i = 0; i < lstColumns.Count; i++)
                         nameValues.AddRange(new[] { "c" + i, value(lstColumns[i]) });
                     string strSql = ifExists
-                        ? "UPDATE " + strTable + " SET " + string.Join(", ", lstColumns.Select((c, i) => c + " = " + ParamMarker + "c" + i)) + " WHERE " + strWhere
-                        : "INSERT INTO " + strTable + " (" + string.Join(", ", lstColumns) + ") VALUES (" + string.Join(", ", lstColumns.Select((c, i) => ParamMarker + "c" + i)) + ")";
+                        ? "UPDATE " + strTable + " SET " + string.Join(", ", lstColumns.Select((c, i) => c + " = " + Placeholder("c" + i))) + " WHERE " + strWhere
+                        : "INSERT INTO " + strTable + " (" + string.Join(", ", lstColumns) + ") VALUES (" + string.Join(", ", lstColumns.Select((c, i) => Placeholder("c" + i))) + ")";
                     using (DbCommand command = CreateCommand(connection, transaction, strSql, nameValues.ToArray()))
                         iCount += command.ExecuteNonQuery();
                 }

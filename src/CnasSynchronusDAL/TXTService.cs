@@ -52,8 +52,11 @@ namespace CnasSynchronusDAL
                     dt.Columns.Add("CreateDate");
                 foreach (string[] fields in lines)
                 {
-                    object[] values = Enumerable.Range(0, iFields).Select(i => (object)(i < fields.Length ? fields[i] : "")).ToList()
-                        .Concat(openParams.IfCustomCreateDateColumn ? new object[] { strCreateDate } : new object[0]).ToArray();
+                    object[] values = new object[dt.Columns.Count];
+                    for (int i = 0; i < iFields; i++)
+                        values[i] = i < fields.Length ? fields[i] : "";
+                    if (openParams.IfCustomCreateDateColumn)
+                        values[iFields] = strCreateDate;
                     dt.Rows.Add(values);
                 }
             }
