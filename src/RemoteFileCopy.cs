@@ -188,7 +188,8 @@ namespace ZenveRex
         }
 
         /// <summary>
-        /// Copies src to dst\fileName in 1 KB chunks, replacing any existing file. All errors are
+        /// Copies src to dst\fileName in 1 KB chunks, replacing any existing file and keeping src's
+        /// last-write time, which a text source reads as CreateDate. All errors are
         /// logged and swallowed, so a failed copy leaves no file or a partial file without telling
         /// the caller.
         /// </summary>
@@ -234,6 +235,8 @@ namespace ZenveRex
                 }
                 if (outFileStream != null)
                     outFileStream.Flush();
+                outFileStream.Close();
+                File.SetLastWriteTime(dst, File.GetLastWriteTime(src));
             }
             catch (Exception ex)
             {

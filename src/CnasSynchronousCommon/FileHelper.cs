@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace CnasSynchronousCommon
@@ -44,9 +45,10 @@ namespace CnasSynchronousCommon
             }
         }
 
+        /// <summary>Whitespace is kept, so a value such as a tab separator reads back as it was saved.</summary>
         public static T DeserializeToObject<T>(string strXml)
         {
-            using (StringReader reader = new StringReader(strXml))
+            using (XmlTextReader reader = new XmlTextReader(new StringReader(strXml)) { WhitespaceHandling = WhitespaceHandling.All })
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
             }

@@ -64,12 +64,28 @@ namespace CnasSynchronusDAL
             command.Transaction = transaction;
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
             {
-                DbParameter parameter = command.CreateParameter();
+                // A value may come as a parameter of its own, typed by the service.
+                DbParameter parameter = nameValues[i + 1] as DbParameter;
+                if (parameter == null)
+                {
+                    parameter = command.CreateParameter();
+                    parameter.Value = nameValues[i + 1] ?? DBNull.Value;
+                }
                 parameter.ParameterName = ParamMarker + nameValues[i];
-                parameter.Value = nameValues[i + 1] ?? DBNull.Value;
                 command.Parameters.Add(parameter);
             }
             return command;
+        }
+
+        /// <summary>The type of a result column; the reader's by default.</summary>
+        protected virtual Type FieldType(DbDataReader reader, int i)
+        {
+            return reader.GetFieldType(i);
+        }
+
+        protected virtual object FieldValue(DbDataReader reader, int i)
+        {
+            return reader.GetValue(i);
         }
 
         protected DataTable Query(DbConnection connection, string strSql, params object[] nameValues)
@@ -81,11 +97,12 @@ namespace CnasSynchronusDAL
                 // fill rows that the database would still refuse.
                 DataTable dt = new DataTable();
                 for (int i = 0; i < reader.FieldCount; i++)
-                    dt.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+                    dt.Columns.Add(reader.GetName(i), FieldType(reader, i));
                 object[] values = new object[reader.FieldCount];
                 while (reader.Read())
                 {
-                    reader.GetValues(values);
+                    for (int i = 0; i < values.Length; i++)
+                        values[i] = FieldValue(reader, i);
                     dt.Rows.Add(values);
                 }
                 return dt;
@@ -112,7 +129,7 @@ namespace CnasSynchronusDAL
         /// <summary>SQL that replaces the by-date query when set; its date is bound to DateValue.</summary>
         protected abstract string AutoSql(TParams openParams);
 
-        /// <summary>A date value is bound as a date when it parses as one.</summary>
+        /// <summary>A date value is bound as a date when it parses as one; a service may give a DbParameter.</summary>
         protected virtual object DateParameter(TParams openParams, string strDate)
         {
             DateTime dateTime;

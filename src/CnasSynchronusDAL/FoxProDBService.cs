@@ -60,7 +60,14 @@ namespace CnasSynchronusDAL
             return DateTime.TryParse(strText, out dateTime) ? dateTime : (DateTime?)null;
         }
 
-        /// <summary>The table of a .dbf file; null when it cannot be read.</summary>
+        /// <summary>Code pages of the marks that header byte 29 holds.</summary>
+        private static readonly Dictionary<byte, int> dicCodePages = new Dictionary<byte, int>
+        {
+            { 0x01, 437 }, { 0x02, 850 }, { 0x03, 1252 }, { 0x64, 852 }, { 0x78, 950 }, { 0x79, 949 }, { 0x7A, 936 }, { 0x7B, 932 }, { 0x7C, 874 },
+            { 0x7D, 1255 }, { 0x7E, 1256 }, { 0x4D, 936 }, { 0x4E, 949 }, { 0x4F, 950 }, { 0xC8, 1250 }, { 0xC9, 1251 }, { 0xCA, 1254 }, { 0xCB, 1253 }
+        };
+
+        /// <summary>The table of a .dbf file, text in the code page its header marks; null when it cannot be read.</summary>
         private static DataTable Read(string strPath, bool ifRows)
         {
             try
@@ -70,6 +77,8 @@ namespace CnasSynchronusDAL
                 int iRecords = BitConverter.ToInt32(data, 4);
                 int iHeaderLength = BitConverter.ToInt16(data, 8);
                 int iRecordLength = BitConverter.ToInt16(data, 10);
+                int iCodePage;
+                Encoding encoding = dicCodePages.TryGetValue(data[29], out iCodePage) ? Encoding.GetEncoding(iCodePage) : Encoding.Default;
                 List<Tuple<char, int, int>> fields = new List<Tuple<char, int, int>>();
                 int iOffset = 1;
                 for (int pos = 32; pos + 32 <= iHeaderLength && data[pos] != 0x0D; pos += 32)
@@ -86,7 +95,7 @@ namespace CnasSynchronusDAL
                     int iStart = iHeaderLength + r * iRecordLength;
                     if (iStart + iRecordLength > data.Length) break;
                     if (data[iStart] == '*') continue;
-                    dt.Rows.Add(fields.Select(f => FieldValue(data, iStart + f.Item2, f.Item1, f.Item3)).ToArray());
+                    dt.Rows.Add(fields.Select(f => FieldValue(data, iStart + f.Item2, f.Item1, f.Item3, encoding)).ToArray());
                 }
                 return dt;
             }
@@ -97,9 +106,9 @@ namespace CnasSynchronusDAL
             }
         }
 
-        private static object FieldValue(byte[] data, int iStart, char type, int iLength)
+        private static object FieldValue(byte[] data, int iStart, char type, int iLength, Encoding encoding)
         {
-            string strText = type == 'T' || type == 'I' ? "" : Encoding.UTF8.GetString(data, iStart, iLength).Trim();
+            string strText = type == 'T' || type == 'I' ? "" : encoding.GetString(data, iStart, iLength).Trim();
             switch (type)
             {
                 case 'N':

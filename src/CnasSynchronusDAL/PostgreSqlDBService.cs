@@ -1,6 +1,7 @@
 using CnasSynchronusIDAL;
 using CnasSynchrousModel;
 using Npgsql;
+using NpgsqlTypes;
 using System.Data.Common;
 
 namespace CnasSynchronusDAL
@@ -12,6 +13,12 @@ namespace CnasSynchronusDAL
         {
             return new NpgsqlConnection(BuildConnectionString("Host", strHost, "Port", strPort, "Database", strServer,
                 "Username", strUser, "Password", strPwd, "Timeout", "10"));
+        }
+
+        /// <summary>The date goes untyped, so the server reads it as the date column's type (timestamp or text).</summary>
+        protected override object DateParameter(TParams openParams, string strDate)
+        {
+            return new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = strDate };
         }
 
         protected override string TablesSql

@@ -1,6 +1,7 @@
 using CnasSynchronusIDAL;
 using CnasSynchrousModel;
 using Mono.Data.Sqlite;
+using System;
 using System.Data.Common;
 
 namespace CnasSynchronusDAL
@@ -22,6 +23,18 @@ namespace CnasSynchronusDAL
         protected override string AutoSql(SqliteOpenParams openParams)
         {
             return openParams.autoSql;
+        }
+
+        /// <summary>Mono.Data.Sqlite reports REAL as single precision, but SQLite stores it as a double.</summary>
+        protected override Type FieldType(DbDataReader reader, int i)
+        {
+            Type type = base.FieldType(reader, i);
+            return type == typeof(float) ? typeof(double) : type;
+        }
+
+        protected override object FieldValue(DbDataReader reader, int i)
+        {
+            return base.FieldType(reader, i) == typeof(float) && !reader.IsDBNull(i) ? reader.GetDouble(i) : base.FieldValue(reader, i);
         }
 
         /// <summary>SQLite keeps dates as text, so the date is compared as the text given.</summary>

@@ -31,7 +31,7 @@ namespace ZenveRex.Tests
             {
                 connection.Open();
                 foreach (string sql in new[] { "CREATE TABLE lab (SampleNo TEXT, TestTime TEXT, Mad REAL)", "CREATE TABLE other (Code TEXT)" }
-                    .Concat(rows.Select(r => "INSERT INTO lab VALUES (" + r + ", 1.5)")))
+                    .Concat(rows.Select(r => "INSERT INTO lab VALUES (" + r + ", 6.12)")))
                     using (SqliteCommand command = new SqliteCommand(sql, connection))
                         command.ExecuteNonQuery();
             }
@@ -48,6 +48,9 @@ namespace ZenveRex.Tests
 
                 Assert.Equal(4, source.GetInstrumentData()["lab"].Rows.Count);
                 Assert.Equal(new[] { "S2=2024-01-05 08:00:00", "S3=2024-01-06", "S4=2024-01-07 08:30:00" }, Samples(source.GetInstrumentDataByDate()));
+                // REAL keeps double precision.
+                Assert.Equal(6.12, source.GetInstrumentData()["lab"].Rows[0]["Mad"]);
+                Assert.Equal(6.12, source.GetInstrumentDataByDate().Rows[0]["Mad"]);
                 Assert.Equal(3, source.GetInstrumentDataStruct().Columns.Count);
                 Assert.Equal("Code", source.GetInstrumentDataStruct("other").Columns[0].ColumnName);
             }

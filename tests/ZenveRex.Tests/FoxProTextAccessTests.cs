@@ -70,6 +70,13 @@ namespace ZenveRex.Tests
                 DataTable structure = Source(DataSourceType.FoxPro, files.File("a.dbf"), "TestDate").GetInstrumentDataStruct();
                 Assert.Equal(7, structure.Columns.Count);
                 Assert.Empty(structure.Rows);
+
+                // Header byte 29 marks code page 936; the first SampleNo becomes "张伟" in it.
+                byte[] data = File.ReadAllBytes(files.File("a.dbf"));
+                data[29] = 0x7A;
+                Encoding.GetEncoding(936).GetBytes("张伟").CopyTo(data, 257 + 1 + 6);
+                File.WriteAllBytes(files.File("a.dbf"), data);
+                Assert.Equal("张伟", Source(DataSourceType.FoxPro, files.File("a.dbf"), "TestDate").GetInstrumentData().Values.Single().Rows[0]["SampleNo"]);
             }
         }
 
@@ -96,12 +103,14 @@ namespace ZenveRex.Tests
                 FileOperation.SaveFormatConfigData(new NormalFileFormatConfig { ReadNormalFileMode = "0", NormalFileSuffix = ".txt", NormalFileDataMode = "0", NormalFileSplitType = ",",
                     NormalFileStartLineIndex = "1", NormalFileDateColumnFormat = "yyyyMMddHHmmss", IfCustomCreateDateColumn = "0" }, "NormalFileFormatConfig.xml");
                 File.WriteAllText(files.File("a.txt"), "Moisture report\nSampleNo,TestTime\nS1,2023-12-31 08:00:00\nS2,2024-01-05 08:00:00\nS3,20240106083000\n");
+                File.SetLastWriteTime(files.File("a.txt"), new DateTime(2024, 3, 11, 18, 0, 0));
                 InstrumentData source = Source(DataSourceType.TXT, files.File("a.txt"), "TestTime");
 
                 DataTable all = source.GetInstrumentData()["TXT"];
                 Assert.Equal(new[] { "SampleNo", "TestTime", "CreateDate" }, all.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
                 Assert.Equal(3, all.Rows.Count);
-                Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), all.Rows[0]["CreateDate"].ToString());
+                // The instrument file's time, not the time of its copy in Cache.
+                Assert.Equal("2024-03-11 18:00:00", all.Rows[0]["CreateDate"]);
                 Assert.Equal(new[] { "2024-01-05 08:00:00", "2024-01-06 08:30:00" }, Column(source.GetInstrumentDataByDate(), "TestTime"));
                 Assert.Equal(3, source.GetInstrumentDataStruct("any").Columns.Count);
             }
@@ -112,9 +121,9 @@ namespace ZenveRex.Tests
         {
             using (TestFiles files = new TestFiles("NormalFileFormatConfig.xml"))
             {
-                FileOperation.SaveFormatConfigData(new NormalFileFormatConfig { ReadNormalFileMode = "0", NormalFileSuffix = ".txt", NormalFileDataMode = "1", NormalFileSplitType = ";",
+                FileOperation.SaveFormatConfigData(new NormalFileFormatConfig { ReadNormalFileMode = "0", NormalFileSuffix = ".txt", NormalFileDataMode = "1", NormalFileSplitType = "\t",
                     NormalFileStartLineIndex = "0", IfCustomCreateDateColumn = "1" }, "NormalFileFormatConfig.xml");
-                File.WriteAllText(files.File("b.txt"), "S1;2024-01-05;x\nS2;2024-01-01\n");
+                File.WriteAllText(files.File("b.txt"), "S1\t2024-01-05\tx\nS2\t2024-01-01\n");
                 DataTable dt = Source(DataSourceType.TXT, files.File("b.txt"), "Column2").GetInstrumentDataByDate();
                 Assert.Equal(new[] { "Column1", "Column2", "Column3" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
                 Assert.Equal(new[] { "S1" }, Column(dt, "Column1"));

@@ -88,6 +88,17 @@ namespace ZenveRex.Tests
             }
         }
 
+        [Theory]
+        [InlineData(DataSourceType.PostgreSQL)]
+        [InlineData(DataSourceType.Kingbase)]
+        public void ByDateComparesATextDateColumn(DataSourceType type)
+        {
+            TestDatabases.Execute("pg", "zr_source", "DROP TABLE IF EXISTS lab_text", "CREATE TABLE lab_text (SampleNo VARCHAR(20), TestTime VARCHAR(20))",
+                "INSERT INTO lab_text VALUES ('S1', '2024-03-04 08:00:00'), ('S2', '2024-03-05 09:00:00'), ('S3', '2024-03-06 10:30:00')");
+            DataTable dt = InstrumentDataFact.CreateInstrumentDataSource(TestDatabases.Source(type), "lab_text", "TestTime", "2024-03-04 12:00:00").GetInstrumentDataByDate();
+            Assert.Equal(new[] { "S2", "S3" }, dt.Rows.Cast<DataRow>().Select(r => r["SampleNo"].ToString()).OrderBy(s => s));
+        }
+
         [Fact]
         public void LinkTestFailsOnWrongPassword()
         {
