@@ -74,8 +74,7 @@ namespace ZenveRex
         }
 
         /// <summary>
-        /// Length is measured in bytes of the system default encoding against the octet limit.
-        /// MaxLenth, the character limit, is not used.
+        /// Length is measured in characters against the column's character limit MaxLenth.
         /// </summary>
         private bool CheckVarcharData(string strValue, bool IfNullable, int MaxLenth, int MaxByteLenth)
         {
@@ -85,7 +84,7 @@ namespace ZenveRex
                     return false;
                 else return true;
             }
-            else if (System.Text.Encoding.Default.GetByteCount(strValue) > MaxByteLenth)
+            else if (strValue.Length > MaxLenth)
                 return false;
             else return true;
         }

@@ -448,46 +448,7 @@ namespace ZenveRex
                     }
                     else
                     {
-                        switch (cd.Algorithm)
-                        {
-                            case "=":
-                                ifItemMatch = dr[cd.ColumnName].ToString() == cd.ConditionValue;
-                                break;
-                            case "<>":
-                                ifItemMatch = dr[cd.ColumnName].ToString() != cd.ConditionValue;
-                                break;
-                            case "like":
-                                ifItemMatch = dr[cd.ColumnName].ToString().Contains(cd.ConditionValue);
-                                break;
-                            case "not like":
-                                ifItemMatch = !dr[cd.ColumnName].ToString().Contains(cd.ConditionValue);
-                                break;
-                            // The comparison operators parse both sides as double. If either side
-                            // is not numeric, the condition counts as not matched.
-                            case ">":
-                                if (dr[cd.ColumnName] != null)
-                                    if (double.TryParse(dr[cd.ColumnName].ToString(), out double dbValue1) && double.TryParse(cd.ConditionValue, out double dbValue2))
-                                        ifItemMatch = dbValue1 > dbValue2;
-
-                                break;
-                            case "<":
-                                if (dr[cd.ColumnName] != null)
-                                    if (double.TryParse(dr[cd.ColumnName].ToString(), out double dbValue3) && double.TryParse(cd.ConditionValue, out double dbValue4))
-                                        ifItemMatch = dbValue3 < dbValue4;
-
-                                break;
-                            case ">=":
-                                if (dr[cd.ColumnName] != null)
-                                    if (double.TryParse(dr[cd.ColumnName].ToString(), out double dbValue5) && double.TryParse(cd.ConditionValue, out double dbValue6))
-                                        ifItemMatch = dbValue5 >= dbValue6;
-
-                                break;
-                            case "<=":
-                                if (dr[cd.ColumnName] != null)
-                                    if (double.TryParse(dr[cd.ColumnName].ToString(), out double dbValue7) && double.TryParse(cd.ConditionValue, out double dbValue8))
-                                        ifItemMatch = dbValue7 <= dbValue8;
-                                break;
-                        }
+                        ifItemMatch = IfConditionMatch(dr[cd.ColumnName], cd.Algorithm, cd.ConditionValue);
                     }
                     // An Algorithm not listed above adds a false result.
                     lstMatch.Add(ifItemMatch);
@@ -522,6 +483,53 @@ namespace ZenveRex
         }
 
 
+        /// <summary>Whether the cell meets the condition: =, &lt;&gt;, like, not like, or a numeric &gt;, &lt;, &gt;=, &lt;=.</summary>
+        private static bool IfConditionMatch(object cellValue, string strAlgorithm, string strConditionValue)
+        {
+            bool ifItemMatch = false;
+            switch (strAlgorithm)
+            {
+                case "=":
+                    ifItemMatch = cellValue.ToString() == strConditionValue;
+                    break;
+                case "<>":
+                    ifItemMatch = cellValue.ToString() != strConditionValue;
+                    break;
+                case "like":
+                    ifItemMatch = cellValue.ToString().Contains(strConditionValue);
+                    break;
+                case "not like":
+                    ifItemMatch = !cellValue.ToString().Contains(strConditionValue);
+                    break;
+                // The comparison operators parse both sides as double. If either side
+                // is not numeric, the condition counts as not matched.
+                case ">":
+                    if (cellValue != null)
+                        if (double.TryParse(cellValue.ToString(), out double dbValue1) && double.TryParse(strConditionValue, out double dbValue2))
+                            ifItemMatch = dbValue1 > dbValue2;
+
+                    break;
+                case "<":
+                    if (cellValue != null)
+                        if (double.TryParse(cellValue.ToString(), out double dbValue3) && double.TryParse(strConditionValue, out double dbValue4))
+                            ifItemMatch = dbValue3 < dbValue4;
+
+                    break;
+                case ">=":
+                    if (cellValue != null)
+                        if (double.TryParse(cellValue.ToString(), out double dbValue5) && double.TryParse(strConditionValue, out double dbValue6))
+                            ifItemMatch = dbValue5 >= dbValue6;
+
+                    break;
+                case "<=":
+                    if (cellValue != null)
+                        if (double.TryParse(cellValue.ToString(), out double dbValue7) && double.TryParse(strConditionValue, out double dbValue8))
+                            ifItemMatch = dbValue7 <= dbValue8;
+                    break;
+            }
+            return ifItemMatch;
+        }
+
         //条件取不同值
         private void ChangeIFThenConditionValue(CnasConditionMapValue item, DataTable dtReadySource, DataRow drSource, DataRow drNewTarget)
         {
@@ -532,16 +540,16 @@ namespace ZenveRex
                     return;
                 }
 
-                // The Value text is parsed into column, value and result triples.
+                // The Value text is parsed into column, operator, value and result.
                 List<IFThenConditionParams> conditionParams = GlobalCommonOperation.AnanlysisIFThenString(item.Value.ToString());
                 if (conditionParams.Count > 0)
                 {
                     foreach (IFThenConditionParams para in conditionParams)
                     {
                         if (!dtReadySource.Columns.Contains(para.ConditionColumnName)) continue;
-                        // Every matching triple writes its result, so the last match in the list
+                        // Every matching condition writes its result, so the last match in the list
                         // wins. With no match the cell keeps its earlier value.
-                        if (drSource[para.ConditionColumnName].ToString() == para.ConditionColumnValue)
+                        if (IfConditionMatch(drSource[para.ConditionColumnName], para.ConditionAlgorithm, para.ConditionColumnValue))
                             drNewTarget[item.ColumnName] = para.ColumnValue;
 
                     }
@@ -571,14 +579,9 @@ namespace ZenveRex
                 }
 
 
-                string[] strValues = drNewTarget[item.ColumnName].ToString().Split(new string[] { starts[0] }, StringSplitOptions.RemoveEmptyEntries);
-                if (strValues.Length != 1)
-                {
-                    return;
-                }
                 // Both pieces are read as integers for Substring's start and length. A non-integer
                 // or out-of-range value throws, is logged, and leaves the cell unchanged.
-                string strNewValue = strValues[0].Substring(Convert.ToInt32(starts[0]), Convert.ToInt32(starts[1]));
+                string strNewValue = drNewTarget[item.ColumnName].ToString().Substring(Convert.ToInt32(starts[0]), Convert.ToInt32(starts[1]));
                 drNewTarget[item.ColumnName] = strNewValue;
             }
             catch (Exception ex)

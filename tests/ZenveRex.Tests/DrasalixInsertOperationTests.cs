@@ -20,7 +20,7 @@ namespace ZenveRex.Tests
 
         private static string[] Row(string strSerial, string strValue, string strType)
         {
-            return new[] { strSerial, strValue, strType, "2024-01-05 08:30:00", "AB-CD", "ABCDEF", "1.23456", "5", "3" };
+            return new[] { strSerial, strValue, strType, "2024-01-05 08:30:00", "AB-CD", "1ABCDE", "1.23456", "5", "3" };
         }
 
         private static DataTable Target()
@@ -76,7 +76,7 @@ namespace ZenveRex.Tests
             Assert.Equal("F", dr["Fix"]);
             Assert.Equal("S001-1", dr["Sub"]);
             Assert.Equal("Coal", dr["IfCol"]);
-            Assert.Equal("BCD", dr["ExtCol"]);
+            Assert.Equal("ABC", dr["ExtCol"]);
             Assert.Equal("AB", dr["SplitCol"]);
             Assert.Equal("B-CD", dr["StartEndCol"]);
             Assert.Equal("1234.56", dr["MulCol"]);
@@ -112,6 +112,38 @@ namespace ZenveRex.Tests
 
             Assert.Equal("", strMsg);
             Assert.Equal(strExpected, string.Join(",", dtTarget.Rows.Cast<DataRow>().Select(r => r["SampleNo"])));
+        }
+
+        [Fact]
+        public void IfThenRuleUsesItsOperator()
+        {
+            SyncInstrumentItemInfo item = Item();
+            Rule(item, "IfCol", MapCondition.IFThen, "IF{Type}{<>}{1}THEN{NotOne}");
+            Rule(item, "Fix", MapCondition.IFThen, "IF{Value}{>}{6}THEN{High}");
+            DataTable dtTarget = Target();
+
+            new DrasalixInsertOperation { syncInstrumentItem = item }.CreateInputData(Source(Row("S1", "5.5", "1"), Row("S2", "7", "2"), Row("S3", "9", "3")), ref dtTarget);
+
+            Assert.Equal(new[] { "/", "NotOne/High", "NotOne/High" }, dtTarget.Rows.Cast<DataRow>().Select(r => r["IfCol"] + "/" + r["Fix"]));
+        }
+
+        [Fact]
+        public void VarcharCheckCountsCharactersOfTheTargetColumn()
+        {
+            TestDatabases.Execute("mysql", "zr_target", "DROP TABLE IF EXISTS check_memo", "CREATE TABLE check_memo (Memo VARCHAR(8)) DEFAULT CHARSET=utf8mb4");
+            SyncInstrumentItemInfo item = new SyncInstrumentItemInfo { SyncTargetDBInfo = TestDatabases.Target("mysql") };
+            item.LstSyncPramas.Add(new SyncParamasInfo { SourceField = "Memo", TargetTable = "check_memo", TargetField = "Memo" });
+            DataTable dtTarget = new DataTable();
+            dtTarget.Columns.Add("Memo");
+            dtTarget.Rows.Add("12345678");
+            dtTarget.Rows.Add("样品编号样品编号");
+            string strError = "";
+            new DrasalixInsertOperation { syncInstrumentItem = item }.CheckInsertDataFormat(dtTarget, ref strError);
+            Assert.Equal("", strError);
+
+            dtTarget.Rows.Add("123456789");
+            new DrasalixInsertOperation { syncInstrumentItem = item }.CheckInsertDataFormat(dtTarget, ref strError);
+            Assert.EndsWith("当前列名【Memo】,列值【123456789】", strError);
         }
 
         [Fact]
