@@ -11,7 +11,7 @@ namespace SyncLocalDAL
         private const string CreateSql =
             "CREATE TABLE IF NOT EXISTS SyncInstrument (GUID TEXT PRIMARY KEY, Code TEXT, InstruType INTEGER);" +
             "CREATE TABLE IF NOT EXISTS UpLoadRecord (ID INTEGER PRIMARY KEY AUTOINCREMENT, InstrumentCode TEXT, TableName TEXT, UpLoadCount INTEGER, UpLoadTime TEXT, Message TEXT);" +
-            "CREATE TABLE IF NOT EXISTS LaboratoryTest (ID TEXT PRIMARY KEY, SampleNo TEXT, TestType TEXT, TestValue TEXT, TestDate TEXT, IfUpLoad INTEGER NOT NULL DEFAULT 0);";
+            "CREATE TABLE IF NOT EXISTS LaboratoryTest (ID TEXT PRIMARY KEY NOT NULL, SampleNo TEXT, TestType TEXT, TestValue TEXT, TestDate TEXT, IfUpLoad INTEGER NOT NULL DEFAULT 0);";
 
         private static SqliteConnection Open()
         {

@@ -52,6 +52,22 @@ namespace ZenveRex.Tests
         }
 
         [Fact]
+        public void SystemSettingsShipWithDefaultsAndRoundTrip()
+        {
+            SystemFormatConfig shipped = FileOperation.GetSystemFormatConfigData();
+            Assert.Equal(new[] { "MYSQL", "0", "", "0" }, new[] { shipped.TargetDbType, shipped.StartWebApi, shipped.WebApiUrl, shipped.StartGeneralVersion });
+            try
+            {
+                Assert.True(FileOperation.SaveSystemFormatConfigData(new SystemFormatConfig { TargetDbType = "POSTGRESQL", WebApiUrl = "http://localhost:5000/" }, "SystemFormatConfig"));
+                Assert.Equal("http://localhost:5000/", FileOperation.GetSystemFormatConfigData().WebApiUrl);
+            }
+            finally
+            {
+                FileOperation.SaveSystemFormatConfigData(shipped, "SystemFormatConfig");
+            }
+        }
+
+        [Fact]
         public void OperationPasswordFallsBackToInitialOne()
         {
             string strFile = Path.Combine(FileHelper.getBasePath(), "Data", "SyncOperationPwd.mes");

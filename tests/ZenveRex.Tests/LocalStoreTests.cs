@@ -41,7 +41,7 @@ namespace ZenveRex.Tests
         [Fact]
         public void LaboratoryTestsAreSavedAndQueried()
         {
-            Execute("DELETE FROM LaboratoryTest");
+            Execute("DROP TABLE LaboratoryTest");
             LaboratoryTestBLL bll = new LaboratoryTestBLL();
             ReturnValue<LaboratoryTest> result = bll.SaveLaboratoryData(new List<LaboratoryTest>
             {
@@ -56,6 +56,7 @@ namespace ZenveRex.Tests
             Assert.Equal("成功插入1条化验数据，更新0条化验数据，删除0条化验数据", bll.SaveLaboratoryData(Test("5", "Aad", "2024-01-10", "add")).StrMsg);
             Assert.Equal("成功插入0条化验数据，更新0条化验数据，删除0条化验数据", bll.SaveLaboratoryData(Test("6", "Aad", "2024-01-10", null)).StrMsg);
             Assert.NotNull(bll.SaveLaboratoryData(Test("5", "Aad", "2024-01-10", "add")).StrErrorMsg);
+            Assert.Contains("LaboratoryTest.ID", bll.SaveLaboratoryData(Test(null, "Aad", "2024-01-10", "add")).StrErrorMsg);
 
             Assert.Equal(new[] { "2", "3" }, bll.GetLaboratoryTestDataByTypeAndDate(new Dictionary<string, string> { { "TestType", "Mad" } }).Select(t => t.ID));
             Assert.Equal(new[] { "3" }, bll.GetLaboratoryTestDataByTypeAndDate(new Dictionary<string, string> { { "TestType", "Mad" }, { "StartDate", "2024-01-06" }, { "EndDate", "2024-01-09" } }).Select(t => t.ID));
