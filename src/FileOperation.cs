@@ -37,7 +37,7 @@ namespace ZenveRex
 
         public static bool SaveLocalCnasDB(DataBaseInfo dataBase)
         {
-            bool flag = true;
+            bool flag = false;
             try
             {
                 string strBase = FileHelper.SerializeToXml(dataBase);
@@ -72,7 +72,7 @@ namespace ZenveRex
 
         public static bool SaveLocalPlatDB(DataBaseInfo dataBase)
         {
-            bool flag = true;
+            bool flag = false;
             try
             {
                 string strBase = FileHelper.SerializeToXml(dataBase);
@@ -114,7 +114,7 @@ namespace ZenveRex
 
         public static bool SaveLocalOperationPwd(string strPwd)
         {
-            bool flag = true;
+            bool flag = false;
             try
             {
                 string strConect = EncryptionOperation.Encrypt(strPwd, EncryptSalt);
@@ -166,7 +166,7 @@ namespace ZenveRex
 
         public static bool SaveLocalSyncInStrumentData(List<SyncInstrumentItemInfo> lstSyncInstrument)
         {
-            bool flag = true;
+            bool flag = false;
             try
             {
                 string strBase = FileHelper.SerializeToXml(lstSyncInstrument);
@@ -201,7 +201,7 @@ namespace ZenveRex
 
         public static bool SaveLocalBalanceData(List<SyncBalanceItem> lstBalanceData)
         {
-            bool flag = true;
+            bool flag = false;
             try
             {
                 string strBase = FileHelper.SerializeToXml(lstBalanceData);

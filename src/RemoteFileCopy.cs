@@ -53,9 +53,9 @@ namespace ZenveRex
 
                 if(SyncInstrumentDSInfo.DsPathType == PathType.Host)
                 {
-                    // Logs on to \\host only when the source is a host path. The remote user name
-                    // is passed as both user and password.
-                    Connect(@"\\" + s[0], SyncInstrumentDSInfo.RemoteUser, SyncInstrumentDSInfo.RemoteUser);
+                    // Logs on to \\host only when the source is a host path, with the remote user
+                    // name and password.
+                    Connect(@"\\" + s[0], SyncInstrumentDSInfo.RemoteUser, SyncInstrumentDSInfo.RemotePwd);
                 }
 
                 AppLog.Error("CopyFileFromRemote打印日志 " + PathType.Host.ToString());

@@ -16,6 +16,7 @@ namespace CnasSynchrousModel
         public string Path { get; set; }
         public PathType DsPathType { get; set; }
         public string RemoteUser { get; set; }
+        public string RemotePwd { get; set; }
     }
 
     /// <summary>Connection settings of an intermediate (CNAS) or platform database.</summary>

@@ -128,20 +128,25 @@ namespace ZenveRex.Tests
         }
 
         [Fact]
-        public void VarcharCheckCountsCharactersOfTheTargetColumn()
+        public void CheckMeasuresVarcharCharactersAndDecimalDigitsOfTheTargetColumns()
         {
-            TestDatabases.Execute("mysql", "zr_target", "DROP TABLE IF EXISTS check_memo", "CREATE TABLE check_memo (Memo VARCHAR(8)) DEFAULT CHARSET=utf8mb4");
+            TestDatabases.Execute("mysql", "zr_target", "DROP TABLE IF EXISTS check_memo", "CREATE TABLE check_memo (Memo VARCHAR(8), Cnt DECIMAL(3,0), Mad DECIMAL(5,2)) DEFAULT CHARSET=utf8mb4");
             SyncInstrumentItemInfo item = new SyncInstrumentItemInfo { SyncTargetDBInfo = TestDatabases.Target("mysql") };
             item.LstSyncPramas.Add(new SyncParamasInfo { SourceField = "Memo", TargetTable = "check_memo", TargetField = "Memo" });
             DataTable dtTarget = new DataTable();
-            dtTarget.Columns.Add("Memo");
-            dtTarget.Rows.Add("12345678");
-            dtTarget.Rows.Add("样品编号样品编号");
+            foreach (string column in new[] { "Memo", "Cnt", "Mad" })
+                dtTarget.Columns.Add(column);
+            dtTarget.Rows.Add("12345678", "12", "1.50");
+            dtTarget.Rows.Add("样品编号样品编号", "-99", "-99.25");
             string strError = "";
             new DrasalixInsertOperation { syncInstrumentItem = item }.CheckInsertDataFormat(dtTarget, ref strError);
             Assert.Equal("", strError);
 
-            dtTarget.Rows.Add("123456789");
+            dtTarget.Rows.Add("1", "1", "1.234");
+            new DrasalixInsertOperation { syncInstrumentItem = item }.CheckInsertDataFormat(dtTarget, ref strError);
+            Assert.EndsWith("CNAS列名【Mad】,列值【1.234】", strError);
+
+            dtTarget.Rows.Add("123456789", "1", "1");
             new DrasalixInsertOperation { syncInstrumentItem = item }.CheckInsertDataFormat(dtTarget, ref strError);
             Assert.EndsWith("当前列名【Memo】,列值【123456789】", strError);
         }

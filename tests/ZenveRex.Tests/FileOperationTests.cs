@@ -14,6 +14,8 @@ namespace ZenveRex.Tests
             DataBaseInfo cnas = new DataBaseInfo { DBHost = "h1", DBName = "cnas", DBUser = "u", DBPwd = "p", DBPort = "3306" };
             Assert.True(FileOperation.SaveLocalCnasDB(cnas));
             Assert.Equal("cnas", FileOperation.GetLocalCnasDB().DBName);
+            // A save that fails says so.
+            Assert.False(FileOperation.SaveLocalCnasDB(null));
             // The file holds cipher text, not the settings.
             Assert.DoesNotContain("cnas", File.ReadAllText(Path.Combine(FileHelper.getBasePath(), "Data", "SyncCnasDataBase.mes")));
 
@@ -75,6 +77,8 @@ namespace ZenveRex.Tests
             Assert.Equal("123456", FileOperation.GetLocalOperationPwd());
             Assert.True(File.Exists(strFile));
             Assert.True(FileOperation.SaveLocalOperationPwd("abc"));
+            Assert.Equal("abc", FileOperation.GetLocalOperationPwd());
+            Assert.False(FileOperation.SaveLocalOperationPwd(null));
             Assert.Equal("abc", FileOperation.GetLocalOperationPwd());
             File.WriteAllText(strFile, "not cipher text");
             Assert.Equal("123456", FileOperation.GetLocalOperationPwd());

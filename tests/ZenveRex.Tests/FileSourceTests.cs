@@ -157,6 +157,21 @@ namespace ZenveRex.Tests
                     Assert.Equal("data", File.ReadAllText(strCached));
                 }
                 Assert.True(new RemoteFileCopy(new InstrumentDataSourceInfo()).Connect(@"\\host\share", "u", "p"));
+
+                // A net.exe of the test's own, first on PATH, records the logon to the host.
+                File.WriteAllText(files.File("net.exe"), "#!/bin/sh\nprintf '%s|' \"$@\" > '" + files.File("args") + "'\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + files.File("net.exe")).WaitForExit();
+                string strPath = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", files.Dir + Path.PathSeparator + strPath);
+                try
+                {
+                    new RemoteFileCopy(new InstrumentDataSourceInfo { Path = TestFiles.Windows(files.File("a.txt")), DsPathType = PathType.Host, RemoteUser = "u", RemotePwd = "p" }).CopyFileFromRemote(".txt");
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", strPath);
+                }
+                Assert.EndsWith("tmp|p|/User:u|", File.ReadAllText(files.File("args")));
             }
         }
     }
