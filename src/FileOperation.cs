@@ -21,10 +21,10 @@ namespace ZenveRex
             DataBaseInfo dataBase = new DataBaseInfo();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncCnasDataBase.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncCnasDataBase.mes");
+                if (strFileText != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
+                    string strConect = EncryptionOperation.Decrypt(strFileText, EncryptSalt);
                     dataBase = FileHelper.DeserializeToObject<DataBaseInfo>(strConect);
                 }
             }
@@ -56,10 +56,10 @@ namespace ZenveRex
             DataBaseInfo dataBase = new DataBaseInfo();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncPlatDataBase.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncPlatDataBase.mes");
+                if (strFileText != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
+                    string strConect = EncryptionOperation.Decrypt(strFileText, EncryptSalt);
                     dataBase = FileHelper.DeserializeToObject<DataBaseInfo>(strConect);
                 }
             }
@@ -91,10 +91,10 @@ namespace ZenveRex
             string strConect = "";
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncOperationPwd.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncOperationPwd.mes");
+                if (strFileText != "")
                 {
-                    strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
+                    strConect = EncryptionOperation.Decrypt(strFileText, EncryptSalt);
                     if (strConect == "")
                         strConect = strInitalPwd;
                 }
@@ -132,10 +132,10 @@ namespace ZenveRex
             List<SyncInstrumentItemInfo> syncInstrumentItemInfos = new List<SyncInstrumentItemInfo>();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncInStrumentData.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncInStrumentData.mes");
+                if (strFileText != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
+                    string strConect = EncryptionOperation.Decrypt(strFileText, EncryptSalt);
                     syncInstrumentItemInfos = FileHelper.DeserializeToObject<List<SyncInstrumentItemInfo>>(strConect);
                 }
             }
@@ -151,10 +151,10 @@ namespace ZenveRex
             List<SyncInstrumentItemInfo> syncInstrumentItemInfos = new List<SyncInstrumentItemInfo>();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncInStrumentData.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncInStrumentData.mes");
+                if (strFileText != "")
                 {
-                    syncInstrumentItemInfos = FileHelper.DeserializeToObject<List<SyncInstrumentItemInfo>>(ss);
+                    syncInstrumentItemInfos = FileHelper.DeserializeToObject<List<SyncInstrumentItemInfo>>(strFileText);
                 }
             }
             catch (Exception ex)
@@ -185,10 +185,10 @@ namespace ZenveRex
             List<SyncBalanceItem> syncBalanceItems = new List<SyncBalanceItem>();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncBalanceData.mes");
-                if (ss != "")
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath, "SyncBalanceData.mes");
+                if (strFileText != "")
                 {
-                    string strConect = EncryptionOperation.Decrypt(ss, EncryptSalt);
+                    string strConect = EncryptionOperation.Decrypt(strFileText, EncryptSalt);
                     syncBalanceItems = FileHelper.DeserializeToObject<List<SyncBalanceItem>>(strConect);
                 }
             }
@@ -215,16 +215,16 @@ namespace ZenveRex
             return flag;
         }
 
-        private static readonly string strLocalConfigPath_2 = FileHelper.getBasePath() + @"\DataConfig\";
+        private static readonly string strLocalDataConfigPath = FileHelper.getBasePath() + @"\DataConfig\";
 
         public static SystemFormatConfig GetSystemFormatConfigData()
         {
             SystemFormatConfig systemFormatConfig = new SystemFormatConfig();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath_2, "SystemFormatConfig.xml");
-                if (ss != "")
-                    systemFormatConfig = FileHelper.DeserializeToObject<SystemFormatConfig>(ss);
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalDataConfigPath, "SystemFormatConfig.xml");
+                if (strFileText != "")
+                    systemFormatConfig = FileHelper.DeserializeToObject<SystemFormatConfig>(strFileText);
             }
             catch (Exception ex)
             {
@@ -238,9 +238,9 @@ namespace ZenveRex
             SystemFormatConfig systemFormatConfig = new SystemFormatConfig();
             try
             {
-                string ss = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath_2, strInstrumentCode + ".xml");
-                if (ss != "")
-                    systemFormatConfig = FileHelper.DeserializeToObject<SystemFormatConfig>(ss);
+                string strFileText = FileHelper.GetLocalFile(FileOperation.strLocalDataConfigPath, strInstrumentCode + ".xml");
+                if (strFileText != "")
+                    systemFormatConfig = FileHelper.DeserializeToObject<SystemFormatConfig>(strFileText);
             }
             catch (Exception ex)
             {
@@ -255,7 +255,7 @@ namespace ZenveRex
             try
             {
                 string strConect = FileHelper.SerializeToXml(systemFormatConfig);
-                flag = FileHelper.SaveLocalFile(FileOperation.strLocalConfigPath_2, FileName + ".xml", strConect);
+                flag = FileHelper.SaveLocalFile(FileOperation.strLocalDataConfigPath, FileName + ".xml", strConect);
             }
             catch (Exception ex)
             {
@@ -269,7 +269,7 @@ namespace ZenveRex
         {
             try
             {
-                var result = FileHelper.GetLocalFile(FileOperation.strLocalConfigPath_2, strFileName);
+                var result = FileHelper.GetLocalFile(FileOperation.strLocalDataConfigPath, strFileName);
                 return FileHelper.DeserializeToObject<T>(result);
             }
             catch (Exception ex)
@@ -287,7 +287,7 @@ namespace ZenveRex
             try
             {
                 string strConect = FileHelper.SerializeToXml(t);
-                flag = FileHelper.SaveLocalFile(FileOperation.strLocalConfigPath_2, strFileName, strConect);
+                flag = FileHelper.SaveLocalFile(FileOperation.strLocalDataConfigPath, strFileName, strConect);
             }
             catch (Exception ex)
             {
