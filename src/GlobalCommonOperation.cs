@@ -72,36 +72,36 @@ namespace ZenveRex
         /// </summary>
         public static string GetTitleByInstruType(InstrumentType type)
         {
-            string strTile = "";
+            string strTitle = "";
             switch (type)
             {
                 case InstrumentType.Sulfur:
-                    strTile = "测硫仪";
+                    strTitle = "测硫仪";
                     break;
                 case InstrumentType.ProximateAnalysis:
-                    strTile = "工业分析仪";
+                    strTitle = "工业分析仪";
                     break;
                 case InstrumentType.AshMeltingPoint:
-                    strTile = "灰熔点";
+                    strTitle = "灰熔点";
                     break;
                 case InstrumentType.Moisture:
-                    strTile = "水分仪";
+                    strTitle = "水分仪";
                     break;
                 case InstrumentType.DirectSulfur:
-                    strTile = "红外测硫仪";
+                    strTitle = "红外测硫仪";
                     break;
                 case InstrumentType.Calorimeter:
-                    strTile = "量热仪";
+                    strTitle = "量热仪";
                     break;
                 case InstrumentType.ElementAnal:
-                    strTile = "元素分析仪";
+                    strTitle = "元素分析仪";
                     break;
                 case InstrumentType.AllType:
                 default:
-                    strTile = "";
+                    strTitle = "";
                     break;
             }
-            return strTile;
+            return strTitle;
         }
 
         /// <summary>

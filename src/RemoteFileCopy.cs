@@ -39,28 +39,28 @@ namespace ZenveRex
             if (SyncInstrumentDSInfo.Path == null)
                 return;
             // For a UNC path such as \\host\share\file.db, the first non-empty segment is "host".
-            string[] s = SyncInstrumentDSInfo.Path.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] strPathParts = SyncInstrumentDSInfo.Path.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (s.Length > 0)
+            if (strPathParts.Length > 0)
             {
 
                 AppLog.Error("CopyFileFromRemote打印日志 " + SyncInstrumentDSInfo.DsPathType.ToString());
                 AppLog.Error("CopyFileFromRemote打印日志 " + PathType.Host.ToString());
                 AppLog.Error("CopyFileFromRemote打印日志 " + SyncInstrumentDSInfo.RemoteUser);
                 AppLog.Error("CopyFileFromRemote打印日志 " + SyncInstrumentDSInfo.RemoteUser);
-                AppLog.Error("CopyFileFromRemote打印日志 " + s[0]);
+                AppLog.Error("CopyFileFromRemote打印日志 " + strPathParts[0]);
 
 
                 if(SyncInstrumentDSInfo.DsPathType == PathType.Host)
                 {
                     // Logs on to \\host only when the source is a host path, with the remote user
                     // name and password.
-                    Connect(@"\\" + s[0], SyncInstrumentDSInfo.RemoteUser, SyncInstrumentDSInfo.RemotePwd);
+                    Connect(@"\\" + strPathParts[0], SyncInstrumentDSInfo.RemoteUser, SyncInstrumentDSInfo.RemotePwd);
                 }
 
                 AppLog.Error("CopyFileFromRemote打印日志 " + PathType.Host.ToString());
                 string localPath = SyncInstrumentDSInfo.Path;
-                string loaclCachePath = System.IO.Path.Combine(FileHelper.getBasePath(),"Cache");
+                string localCachePath = System.IO.Path.Combine(FileHelper.getBasePath(),"Cache");
                 // The cache file name is the source path with punctuation, spaces and backslashes
                 // removed, plus the suffix. For example \\pc1\data\a.db with ".db" gives
                 // "pc1dataadb.db". Two different paths that differ only in removed characters map
@@ -76,13 +76,13 @@ namespace ZenveRex
                         localPath = localPath + "\\" + stAutoFileName;
                     }
                     localSaveFile = Regex.Replace(localPath, @"[ \[ \] \^ \-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;""‘’“”-]", "").Replace("\\", "") + strPathSuffix;
-                    if(File.Exists(System.IO.Path.Combine(loaclCachePath, localSaveFile)))
+                    if(File.Exists(System.IO.Path.Combine(localCachePath, localSaveFile)))
                     {
-                        File.Delete(System.IO.Path.Combine(loaclCachePath, localSaveFile));
+                        File.Delete(System.IO.Path.Combine(localCachePath, localSaveFile));
                     }
                 }
 
-                Transport(localPath, loaclCachePath,  localSaveFile);
+                Transport(localPath, localCachePath,  localSaveFile);
             }
             else
             {
