@@ -75,7 +75,6 @@ namespace ZenveRex
                     foreach (FileInfo fileInfo in directoryInfo.GetFiles())
                     {
                         string strFileName = fileInfo.Name;
-                        string strFilePath = fileInfo.FullName;
                         string strExtension = fileInfo.Extension;
                         if (strExtension.ToLower() == strAccessKuoZhanName.ToLower()
                             && strFileName.StartsWith(DateTime.Now.ToString(AccessFormat.AccessFileNameFormat)))

@@ -74,7 +74,6 @@ namespace ZenveRex
                     foreach (FileInfo fileInfo in directory.GetFiles())
                     {
                         string name = fileInfo.Name;
-                        string fullName = fileInfo.FullName;
                         string extensionName = fileInfo.Extension;
                         // The extension check ignores case. Only files dated today are picked up,
                         // so in this mode a run just after midnight misses the previous day's
@@ -129,8 +128,6 @@ namespace ZenveRex
                             }
                             else
                             {
-                                // This clone is never used.
-                                DataTable table = pair.Value.Clone();
                                 foreach (DataRow dr in pair.Value.Rows)
                                 {
                                     var pTableRow = dic[pair.Key].NewRow();

@@ -77,7 +77,6 @@ namespace ZenveRex
                         foreach (FileInfo f in root.GetFiles())
                         {
                             string strFileName = f.Name;
-                            string strFileFullName = f.FullName;
                             string strExtension = f.Extension;
 
                             if (strExtension.ToLower() == strSuffix.ToLower() && strFileName.StartsWith(DateTime.Now.ToString(normalFileFormat.NormalFileNameFormat))) {
