@@ -41,7 +41,7 @@ namespace ZenveRex
                             case "varchar":
                                 int MaxLenth = Convert.ToInt32(lstDataRow[0]["CharMaxLenth"]);
                                 int MaxByteLenth = Convert.ToInt32(lstDataRow[0]["CharOcterLenth"]);
-                                ifNullable = lstDataRow[0]["IsNullable"].ToString().ToLower() == "yes" ? true : false;
+                                ifNullable = lstDataRow[0]["IsNullable"].ToString().ToLower() == "yes";
                                 foreach (DataRow drSync in DtReadyInsert.Rows)
                                 {
                                     if (!CheckVarcharData(drSync[strColumnName].ToString(), ifNullable, MaxLenth, MaxByteLenth))
@@ -55,7 +55,7 @@ namespace ZenveRex
                             case "bigint":
                                 break;
                             case "decimal":
-                                ifNullable = lstDataRow[0]["IsNullable"].ToString().ToLower() == "yes" ? true : false;
+                                ifNullable = lstDataRow[0]["IsNullable"].ToString().ToLower() == "yes";
                                 int NumericPrecision = Convert.ToInt32(lstDataRow[0]["NumericPrecision"]);
                                 int NumericScale = Convert.ToInt32(lstDataRow[0]["NumericScale"]);
                                 foreach (DataRow drSync in DtReadyInsert.Rows)

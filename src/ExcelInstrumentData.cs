@@ -82,14 +82,14 @@ namespace ZenveRex
                     DirectoryInfo theDir = new DirectoryInfo(dataSourceInfo.Path??"");
                     foreach (FileInfo file in theDir.GetFiles())
                     {
-                        var fname = (file.Name);//文件名，
-                        var extentname = (file.Extension); //文件扩展名
+                        var fname = file.Name;//文件名，
+                        var extentname = file.Extension; //文件扩展名
                         // Only .xls or .xlsx files whose names start with today's date, rendered
                         // with ExcelFileNameFormat, are taken; other days' files are ignored.
-                        if ((extentname.ToLower() == ".xls".ToLower() || extentname.ToLower() == ".xlsx".ToLower()) && fname.StartsWith(DateTime.Now.ToString(ExcelFormat.ExcelFileNameFormat)))
+                        if ((extentname.ToLower() == ".xls" || extentname.ToLower() == ".xlsx") && fname.StartsWith(DateTime.Now.ToString(ExcelFormat.ExcelFileNameFormat)))
                         {
                             RemoteFileCopy remoteFileCopy = new RemoteFileCopy(dataSourceInfo);
-                            remoteFileCopy.CopyFileFromRemote(".xls", fname ?? "");
+                            remoteFileCopy.CopyFileFromRemote(".xls", fname);
                             // Every cached copy gets a ".xls" suffix, even when the source was
                             // .xlsx.
                             LstFileFullName.Add(FileHelper.getBasePath() + "\\Cache\\" + Regex.Replace(dataSourceInfo.Path + fname, @"[ \[ \] \^ \-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;\" + "\"‘’“”-]", "").Replace(@"\", "") + ".xls");
@@ -111,7 +111,7 @@ namespace ZenveRex
         /// </summary>
         public override Dictionary<string, DataTable> GetInstrumentData()
         {
-            Dictionary<string, System.Data.DataTable> dataTable = new Dictionary<string, DataTable>();
+            Dictionary<string, DataTable> dataTable = new Dictionary<string, DataTable>();
             // A null list gives an empty result, not null.
             if (LstFileFullName == null)
             {
@@ -181,7 +181,7 @@ namespace ZenveRex
                                 {
                                     // The date column is matched case-insensitively against the
                                     // configured name.
-                                    if (dc.ColumnName.ToString().ToLower() == strDateColumn.ToLower())
+                                    if (dc.ColumnName.ToLower() == strDateColumn.ToLower())
                                     {
                                         DateTime parsedDate = DateTime.Now;
                                         // Values the current culture can already parse are copied
@@ -233,7 +233,7 @@ namespace ZenveRex
         /// </summary>
         public override DataTable GetInstrumentDataStruct()
         {          
-            Dictionary<string, System.Data.DataTable> dataTable = new Dictionary<string, DataTable>();
+            Dictionary<string, DataTable> dataTable = new Dictionary<string, DataTable>();
             if (LstFileFullName == null)
             {
                 return null;

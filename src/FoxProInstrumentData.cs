@@ -81,8 +81,8 @@ namespace ZenveRex
                     DirectoryInfo theDir = new DirectoryInfo(dataSourceInfo.Path);
                     foreach (FileInfo file in theDir.GetFiles())
                     {
-                        var fname = (file.Name);//文件名，
-                        var extentname = (file.Extension); //文件扩展名
+                        var fname = file.Name;//文件名，
+                        var extentname = file.Extension; //文件扩展名
 
                         // Only .dbf files whose names start with today's date in
                         // FoxProFileNameFormat are copied.
@@ -113,7 +113,7 @@ namespace ZenveRex
         /// </summary>
         public override Dictionary<string, DataTable> GetInstrumentData()
         {
-            Dictionary<string, System.Data.DataTable> dataTable = new Dictionary<string, DataTable>();
+            Dictionary<string, DataTable> dataTable = new Dictionary<string, DataTable>();
             try
             {
                 foreach (var filePath in LstFileFullName)

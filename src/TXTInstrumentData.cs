@@ -119,7 +119,7 @@ namespace ZenveRex
                     StartLineIndex = ChangeStringToInt(normalFileFormat.NormalFileStartLineIndex),
                     Suffix = normalFileFormat.NormalFileSuffix,
                     FileNameFormat = normalFileFormat.NormalFileNameFormat,
-                    IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0" ? true : false
+                    IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0"
                 });
                 // The service gives its one table under the key "TXT".
                 DataTable dt = objTable["TXT"];
@@ -159,7 +159,7 @@ namespace ZenveRex
                             StartLineIndex = ChangeStringToInt(normalFileFormat.NormalFileStartLineIndex),
                             Suffix = normalFileFormat.NormalFileSuffix,
                             FileNameFormat = normalFileFormat.NormalFileNameFormat,
-                            IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0" ? true : false
+                            IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0"
                     },
                         new ConditionParams()
                         {
@@ -192,7 +192,7 @@ namespace ZenveRex
                                     // and rewritten as "yyyy-MM-dd", or with a time when it is not
                                     // midnight, so that the text comparison below orders them
                                     // correctly.
-                                    if (dc.ColumnName.ToString().ToLower() == strDateColumn.ToLower())
+                                    if (dc.ColumnName.ToLower() == strDateColumn.ToLower())
                                     {
                                         DateTime objDate = DateTime.Now;
                                         if (DateTime.TryParse(dr[dc.ColumnName].ToString(), out objDate))
@@ -251,7 +251,7 @@ namespace ZenveRex
                     StartLineIndex = ChangeStringToInt(normalFileFormat.NormalFileStartLineIndex),
                     Suffix = normalFileFormat.NormalFileSuffix,
                     FileNameFormat = normalFileFormat.NormalFileNameFormat,
-                    IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0" ? true : false
+                    IfCustomCreateDateColumn = normalFileFormat.IfCustomCreateDateColumn == "0"
                 });
 
             DataTable dt = objTable["TXT"];
