@@ -193,14 +193,14 @@ namespace ZenveRex
         public static List<IFThenConditionParams> AnanlysisIFThenString(string strString)
         {
             List<IFThenConditionParams> iFThenConditions = new List<IFThenConditionParams>();
-            String[] strList = strString.Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
+            String[] strList = strString.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
             if (strList.Length > 0)
             {
                 foreach (var s in strList)
                 {
                     // The split removes every "IF", "THEN", "{" and "}" token, so one inside a
                     // value changes the part count and drops the rule.
-                    String[] strRows = s.Split(new string[] { "IF", "THEN", "{", "}" }, System.StringSplitOptions.RemoveEmptyEntries);
+                    String[] strRows = s.Split(new string[] { "IF", "THEN", "{", "}" }, StringSplitOptions.RemoveEmptyEntries);
                     if (strRows.Length == 4)
                     {
                         IFThenConditionParams iFThenCondition = new IFThenConditionParams

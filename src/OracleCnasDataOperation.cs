@@ -19,7 +19,7 @@ namespace ZenveRex
         /// </summary>
         public IOracleService oracleDatabaseService
         {
-            get { return new CnasSynchronusDAL.OracleDBService(); }
+            get { return new OracleDBService(); }
         }
 
         public bool CheckMacMessage(DataBaseInfo dataBase, string strMac)

@@ -26,7 +26,7 @@ namespace ZenveRex
         /// <returns></returns>
         public bool isExistFile(string strPath)
         {
-            if (System.IO.File.Exists(strPath)) return true;
+            if (File.Exists(strPath)) return true;
             else return false;
         }
 
@@ -60,7 +60,7 @@ namespace ZenveRex
 
                 AppLog.Error("CopyFileFromRemote打印日志 " + PathType.Host.ToString());
                 string localPath = SyncInstrumentDSInfo.Path;
-                string localCachePath = System.IO.Path.Combine(FileHelper.getBasePath(),"Cache");
+                string localCachePath = Path.Combine(FileHelper.getBasePath(),"Cache");
                 // The cache file name is the source path with punctuation, spaces and backslashes
                 // removed, plus the suffix. For example \\pc1\data\a.db with ".db" gives
                 // "pc1dataadb.db". Two different paths that differ only in removed characters map
@@ -71,14 +71,14 @@ namespace ZenveRex
                 // file name is appended to it. Any stale cached copy is deleted before the copy.
                 if (stAutoFileName != null)
                 {
-                    if(System.IO.Path.GetExtension(localPath) == "")
+                    if(Path.GetExtension(localPath) == "")
                     {
                         localPath = localPath + "\\" + stAutoFileName;
                     }
                     localSaveFile = Regex.Replace(localPath, @"[ \[ \] \^ \-_*×――(^)|'$%~!@#$…&%￥—+=<>《》!！??？:：•`·、。，；,.;""‘’“”-]", "").Replace("\\", "") + strPathSuffix;
-                    if(File.Exists(System.IO.Path.Combine(localCachePath, localSaveFile)))
+                    if(File.Exists(Path.Combine(localCachePath, localSaveFile)))
                     {
-                        File.Delete(System.IO.Path.Combine(localCachePath, localSaveFile));
+                        File.Delete(Path.Combine(localCachePath, localSaveFile));
                     }
                 }
 
@@ -86,7 +86,7 @@ namespace ZenveRex
             }
             else
             {
-                CnasSynchronousCommon.AppLog.Error("未能正确获得解析后的远程主机名");
+                AppLog.Error("未能正确获得解析后的远程主机名");
                 return;
             }
         }
@@ -101,11 +101,11 @@ namespace ZenveRex
             {
                 //去除文件夹和子文件的只读属性
                 //去除文件夹的只读属性
-                System.IO.DirectoryInfo fileInfo = new DirectoryInfo(file);
+                DirectoryInfo fileInfo = new DirectoryInfo(file);
                 // ANDing these two flags gives no bits, so the attributes become zero.
                 fileInfo.Attributes = FileAttributes.Normal & FileAttributes.Directory;
                 //去除文件的只读属性
-                System.IO.File.SetAttributes(file, System.IO.FileAttributes.Normal);
+                File.SetAttributes(file, FileAttributes.Normal);
                 //判断文件夹是否还存在
                 if (Directory.Exists(file))
                 {
@@ -204,12 +204,12 @@ namespace ZenveRex
             {
                 // FileShare.ReadWrite lets the copy read a database file that the instrument still
                 // holds open for writing.
-                inFileStream = new FileStream(src, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite);
-                if (!System.IO.Directory.Exists(dst))
+                inFileStream = new FileStream(src, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                if (!Directory.Exists(dst))
                 {
-                    System.IO.Directory.CreateDirectory(dst);
+                    Directory.CreateDirectory(dst);
                 }
-                dst = System.IO.Path.Combine(dst, fileName);
+                dst = Path.Combine(dst, fileName);
 
                 AppLog.Error("CopyFileFromRemote dst 打印日志 " + dst);
 

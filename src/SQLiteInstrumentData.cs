@@ -26,7 +26,7 @@ namespace ZenveRex
 
         public ISqliteService sqliteDataBaseService
         {
-            get { return new CnasSynchronusDAL.SqliteDBService(); }
+            get { return new SqliteDBService(); }
         }
 
         public SqliteFormatConfig SqliteFormat { get; set; }

@@ -34,7 +34,7 @@ namespace ZenveRex
                 // serializes as null.
                 string strSendContent = new JavaScriptSerializer().Serialize(SendContent);
 
-            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(strSendContent);
+            byte[] bytes = Encoding.UTF8.GetBytes(strSendContent);
             WebRequest webRequest = WebRequest.Create(Url+Route);
             webRequest.Method = SendMethod;
             webRequest.ContentType = "application/json";
@@ -55,7 +55,7 @@ namespace ZenveRex
             {
 
                 newStream = webResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(newStream, System.Text.Encoding.UTF8);
+                StreamReader reader = new StreamReader(newStream, Encoding.UTF8);
                 RequestData = reader.ReadToEnd();
                 IfSuccess = true;
             }
